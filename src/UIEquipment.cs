@@ -106,7 +106,7 @@ public class UIEquipment : UIBase
         if (ok==true)
         {
             UIShow(false);
-            TOpenGemResult result = JsonConvert.DeserializeObject(www.text,typeof(TOpenGemResult)) as TOpenGemResult;
+            TOpenGemResult result = (TOpenGemResult)JsonConvert.DeserializeObject(www.text,typeof(TOpenGemResult));
             // Del 0 drops the item at DelIndex; any other value replaces it with the returned
             // item.
             if (result.Del == 0)

@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using Newtonsoft.Json;
-using Vectrosity;
 
 public class UISchedule : UIBase
 {

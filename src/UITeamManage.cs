@@ -680,7 +680,7 @@ public class UITeamManage : UIBase
 	{
 		if (ok)
 		{
-			TOpenGemResult result = JsonConvert.DeserializeObject(www.text, typeof(TOpenGemResult)) as TOpenGemResult;
+			TOpenGemResult result = (TOpenGemResult)JsonConvert.DeserializeObject(www.text, typeof(TOpenGemResult));
 
 			// 刪除寳物
 			if (result.DelIndex >= 0 && result.DelIndex < TeamManager.Team.Items.Length)
@@ -720,7 +720,7 @@ public class UITeamManage : UIBase
 	{
 		if (ok)
 		{
-			TOpenGemResult result = JsonConvert.DeserializeObject(www.text, typeof(TOpenGemResult)) as TOpenGemResult;
+			TOpenGemResult result = (TOpenGemResult)JsonConvert.DeserializeObject(www.text, typeof(TOpenGemResult));
 
 			// 由伺服器回傳道具列表
 			if (result.Items != null && result.Items.Length > 0)
@@ -790,7 +790,7 @@ public class UITeamManage : UIBase
 	{
 		if (ok)
 		{
-			TUseItemResult result = JsonConvert.DeserializeObject(www.text, typeof(TUseItemResult)) as TUseItemResult;
+			TUseItemResult result = (TUseItemResult)JsonConvert.DeserializeObject(www.text, typeof(TUseItemResult));
 			if (result.PlayerIndex >= 0 && result.PlayerIndex < TeamManager.Team.Players.Length)
 			{
 				TeamManager.Team.Players[result.PlayerIndex] = result.Player;
