@@ -1570,8 +1570,9 @@ public static class TextConst
             // 0x69 and the text "Hi". A byte sequence that is not valid UTF-8 becomes U+FFFD.
             // StreamWriter writes UTF-8 without a byte-order mark by default. An empty input file
             // yields an empty output file.
-            sw.Write(Encoding.UTF8.GetString(bytes.ToArray()));
-            return sw.ToString();
+            string text = Encoding.UTF8.GetString(bytes.ToArray());
+            sw.Write(text);
+            return text;
         }
     }
 

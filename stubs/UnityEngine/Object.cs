@@ -303,6 +303,13 @@ namespace UnityEngine
             return default(T);
         }
 
+        /// <summary>The component if the object has one; unlike GetComponent, never adds it.</summary>
+        public bool TryGetComponent<T>(out T component)
+        {
+            component = components.OfType<T>().FirstOrDefault();
+            return component != null;
+        }
+
         internal Component GetComponent(Type type)
         {
             return components.FirstOrDefault(type.IsInstanceOfType);

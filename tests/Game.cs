@@ -1,0 +1,64 @@
+// Runs the game as the example host does, against the server stand-in started in this process.
+using System;
+using System.Diagnostics;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading;
+using UnityEngine;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Game
+{
+    static Game()
+    {
+        var server = GameServer.Server.Start(0);
+        HttpClient.DefaultProxy = new WebProxy(server.Urls.First());
+        GameServer.Server.PollTime = TimeSpan.FromMilliseconds(300);
+    }
+
+    /// <summary>Starts the game on a new scene for the device, and runs it until the loading bar closes.</summary>
+    public static UIController Start(string device)
+    {
+        Environment.SetEnvironmentVariable("DEVICE_ID", device + Guid.NewGuid().ToString("N"));
+        Player.Reset();
+        TextureManager.ItemAltas.Clear();
+        UIController controller = Scene.Build();
+        Until(() => UICountry.Visible || UIMain.Visible);
+        return controller;
+    }
+
+    /// <summary>Runs frames until the condition holds, with real time passing for the server's answers.</summary>
+    public static void Until(Func<bool> condition, double seconds = 20)
+    {
+        Stopwatch clock = Stopwatch.StartNew();
+        while (!condition())
+        {
+            Assert.True(clock.Elapsed.TotalSeconds < seconds, "the game did not get there in time");
+            Player.Frame();
+            Thread.Sleep(1);
+        }
+    }
+
+    /// <summary>Runs frames for that many seconds of game time.</summary>
+    public static void Frames(float seconds)
+    {
+        for (float t = 0; t < seconds; t += Player.Step)
+            Player.Frame();
+    }
+
+    public static void Press(string path)
+    {
+        Assert.True(Scene.Press(path), "nothing to press at " + path);
+    }
+
+    public static string Label(string path)
+    {
+        UILabel label = null;
+        GameObject obj = Scene.Lookup(path);
+        Assert.True(obj != null && obj.TryGetComponent(out label), "no label at " + path);
+        return label.text;
+    }
+}
