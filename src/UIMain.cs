@@ -87,6 +87,7 @@ public class UIMain : UIBase {
 			LabelMoney = GameObject.Find("UIMain/TopLeft/Money/Label").GetComponent<UILabel>();
 			LabelPower = GameObject.Find("UIMain/TopLeft/Power/Label").GetComponent<UILabel>();
 			LabelDiamond = GameObject.Find("UIMain/TopLeft/Diamond/Label").GetComponent<UILabel>();
+			SpriteCountry = GameObject.Find("UIMain/TopLeft/Country").GetComponent<UISprite>();
 			
 			// Each tween sits on the same label object whose text it animates.
 			tweenMoney = GameObject.Find("UIMain/TopLeft/Money/Label").GetComponent<TweenScale>();
