@@ -24,6 +24,7 @@ public static class Game
     {
         Environment.SetEnvironmentVariable("DEVICE_ID", device + Guid.NewGuid().ToString("N"));
         Player.Reset();
+        TeamManager.Team = default(TTeam);
         TextureManager.ItemAltas.Clear();
         UIController controller = Scene.Build();
         Until(() => UICountry.Visible || UIMain.Visible);
