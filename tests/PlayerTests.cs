@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class PlayerTests : IDisposable
+public class PlayerTests
 {
     const string Card = "UIPlayer/Window/";
     const string List = "UIEquipment/Center/View/Anchor/Offset/";
@@ -11,20 +11,12 @@ public class PlayerTests : IDisposable
     // A new device that creates its team (the Netherlands) and sees the hub.
     static void newTeam(string device)
     {
-        // The last test's team would count as this device's login and close the loading bar early.
-        TeamManager.Team = new TTeam();
         Game.Start(device);
         Game.Press("UICountry/Window/Countrys/5");
         Game.Press("UICountry/Window/Detail/Finish");
         Game.Until(() => UIMain.Visible && TeamManager.Team.Lv == 1);
         // Only the Traditional Chinese table has the card's hints (282 to 287).
         TeamManager.LanguageKind = 3;
-    }
-
-    // The next test's device must not inherit this team either.
-    public void Dispose()
-    {
-        TeamManager.Team = new TTeam();
     }
 
     static TTeam server()
