@@ -307,7 +307,9 @@ public class UIMain : UIBase {
 	public void OnTeamManage() {
 	}
 	
-	public void OnMoney() {}
+	public void OnMoney() {
+		UIMall.Get.OnOpenMall();
+	}
 	
 	private void waitBuyPower(bool ok, WWW www) {
 		if (ok) {
@@ -336,7 +338,9 @@ public class UIMain : UIBase {
 		else UIHint.Get.ShowHint(TextConst.S(280), Color.red);
 	}
 	
-	public void OnDiamond() {}
+	public void OnDiamond() {
+		UIMall.Get.OnOpenMall();
+	}
 	
 	public void CloseMainFun(){ 
 		for(int i=0;i<UIMainFunSelects.Length;i++) {
@@ -373,6 +377,7 @@ public class UIMain : UIBase {
 	}
 	
 	public void OnStore() {
+		UIMall.Get.OnOpenMall();
 	}
 	
 	public void OnSocial() {}
