@@ -30,6 +30,13 @@ public class UIMall : UIBase {
 		for (int i = 5; i < UIMallMoney.Length; i++)
 			UIMallMoney[i].SetActive(false);
 		
+		int[] moneys = new int[]{money1, money2, money3};
+		for (int i = 0; i < moneys.Length; i++) {
+			LabelMallAy[i, 0].GetComponent<UILabel>().text = moneys[i].ToString();
+			LabelMallAy[i, 1].GetComponent<UILabel>().text = TeamManager.ComputeMoneyDiamond(moneys[i]).ToString();
+			UIMallMoney[5+i].SetActive(moneys[i] > 0);
+		}
+		
 		// Turning StoreView off and on makes its children run their disable and enable handlers
 		// again.
 		StoreView.SetActive(false);
@@ -133,6 +140,7 @@ public class UIMall : UIBase {
 			
 			WWWForm			 form        =  new WWWForm();
 							 form.AddField("Money",buyMoney);
+			UIController.Get.SendHttp("http://game-server.example/buymoney", new TBooleanWWWObj(waitBuyMoney), form, true);
 		}
 	}
 	
