@@ -123,7 +123,7 @@ public class UIMall : UIBase {
 		// The dialog opens only for a positive cost the team can afford. Anything else shows the
 		// red hint.
 		if(buyDiamond>0&&TeamManager.Team.Diamond>=buyDiamond){
-			UIDialog.Get.ShowDialog(TextConst.S(110), 
+			UIDialog.Get.ShowDialog(TextConst.S(246), 
 									string.Format(TextConst.S(127), buyMoney),
 							   		new HandleAsk(askBuyMoney), 
 									1, 
