@@ -10,8 +10,6 @@ public class MallTests
     /// <summary>A new device that has created its team, on the hub.</summary>
     private static UIController startTeam(string device)
     {
-        // A new process starts with no team; the previous test's team would close the loading into its hub.
-        TeamManager.Team = new TTeam();
         UIController controller = Game.Start(device);
         Game.Press("UICountry/Window/Countrys/5");
         Game.Frames(1);
