@@ -5,19 +5,8 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-public class TeamTests : IDisposable
+public class TeamTests
 {
-    // TeamManager.Team outlives a scene: a team left from an earlier test would close the next loading bar into the hub.
-    public TeamTests()
-    {
-        TeamManager.Team = new TTeam(0);
-    }
-
-    public void Dispose()
-    {
-        TeamManager.Team = new TTeam(0);
-    }
-
     private static bool Shown(string path)
     {
         GameObject obj = Scene.Lookup(path);
