@@ -305,6 +305,10 @@ public class UIMain : UIBase {
 	}
 	
 	public void OnTeamManage() {
+		CloseMainUI();
+		ShowPlayerInfo(false);
+		UITeamManage.UIShow(true);
+		UITeamManage.Get.TeamManagePage(0);
 	}
 	
 	public void OnMoney() {}
