@@ -497,6 +497,8 @@ public class UITeamManage : UIBase
 			teamManagePages[i].SetActive(false);
 		}
 		teamManagePages[0].SetActive(true);
+		pageIndex = 0;
+		ButtonBackToTeam.SetActive(false);
 		initTeamItem();
 	}
 
@@ -516,6 +518,7 @@ public class UITeamManage : UIBase
 			}
 			// 打開按下的頁面
 			teamManagePages[pageIndex].SetActive(true);
+			ButtonBackToTeam.SetActive(pageIndex != 0);
 
 			switch (pageIndex)
 			{
