@@ -4,28 +4,21 @@ using GameServer;
 using UnityEngine;
 using Xunit;
 
-public class ItemsTests : IDisposable
+public class ItemsTests
 {
     private const string Window = "UITeamManage/Window/";
     private const string Cells = Window + "Page0/ItemView/Anchor/ItemOffset/";
     private const string Info = Window + "Page0/ItemInformation/";
     private const string Cards = Window + "Page1/TeamInfoView/Anchor/TeamInfoOffset/";
 
-    // A new device, in a fresh game as a new process has it, that creates the Netherlands (country 5).
+    // A new device that creates the Netherlands (country 5).
     private static void created(string device)
     {
-        TeamManager.Team = new TTeam(0);
         Game.Start(device);
         Game.Press("UICountry/Window/Countrys/5");
         Game.Frames(1);
         Game.Press("UICountry/Window/Detail/Finish");
         Game.Until(() => UIMain.Visible);
-    }
-
-    // The next test's game starts with no team, as a new process does.
-    public void Dispose()
-    {
-        TeamManager.Team = new TTeam(0);
     }
 
     // The team's bag as if it had got these items, on the server and in the game alike.

@@ -11,7 +11,6 @@ namespace GameServer
     {
         private static void mapItems(WebApplication app)
         {
-            app.MapPost("/useitem", ctx => handle(ctx, true, openChest));
             app.MapPost("/itemcolorupgrade", ctx => handle(ctx, true, itemColorUpgrade));
             app.MapPost("/changecountry", ctx => handle(ctx, true, changeCountry));
         }

@@ -23,9 +23,11 @@ namespace GameServer
         }
 
         // useitem: the bag's item moves into the player's equipment slot of its kind; an item that the
-        // slot held goes back to the bag in its place.
+        // slot held goes back to the bag in its place. Without a player (PlayerIndex -1) a chest is opened.
         private static object useItem(HttpContext ctx, Account account, IFormCollection form)
         {
+            if (number(form, "PlayerIndex") < 0)
+                return openChest(ctx, account, form);
             int index = playerIndex(account, form);
             int itemIndex = number(form, "ItemIndex");
             if (itemIndex < 0 || itemIndex >= account.Team.Items.Length)
