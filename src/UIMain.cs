@@ -370,6 +370,7 @@ public class UIMain : UIBase {
 	}
 	
 	public void OnPVP() {
+		UISchedule.Get.LoadSchedule();
 	}
 	
 	public void OnStore() {
