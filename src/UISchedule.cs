@@ -263,13 +263,12 @@ public class UISchedule : UIBase
 					// as an int, so it must stay purely numeric.
 					game.name = i.ToString();
 					SetBtnFun(game.GetComponent<UIButton>(), OnGameEvent);
-					// The label is found by index prefix plus child name, so the prefab's children
-					// must carry names that match this concatenation.
-					GameObject.Find(i.ToString() + "LabelTime").GetComponent<UILabel>().text = string.Format("{0}/{1} {2}:00",
+					// The label is found under the tile, by its index name and the child's name.
+					GameObject.Find(i.ToString() + "/LabelTime").GetComponent<UILabel>().text = string.Format("{0}/{1} {2}:00",
 					                                                      new object[]{item.Month,item.Date,item.Hour});
 
-					GameObject.Find(i.ToString() + "SpriteCountry0").GetComponent<UISprite>().spriteName = TeamManager.CountryFlag(item.Team0);
-					GameObject.Find(i.ToString() + "SpriteCountry1").GetComponent<UISprite>().spriteName = TeamManager.CountryFlag(item.Team1);
+					GameObject.Find(i.ToString() + "/SpriteCountry0").GetComponent<UISprite>().spriteName = TeamManager.CountryFlag(item.Team0-1);
+					GameObject.Find(i.ToString() + "/SpriteCountry1").GetComponent<UISprite>().spriteName = TeamManager.CountryFlag(item.Team1-1);
 
 					DateTime dt = new DateTime(2014, item.Month, item.Date);
 					// DayOfWeek is already 0..6 with Sunday as 0, so the column runs Sunday (0) to
@@ -312,7 +311,7 @@ public class UISchedule : UIBase
 				labelGroupDate.text += string.Format("{0}/{1}  {2}:00\n",
 				                           new object[]{item.Month,item.Date,item.Hour});
 				// CountryName takes a 0-based index, which is why the 1-based team ids get 1
-				// subtracted. CountryFlag is called with the raw id elsewhere.
+				// subtracted.
 				labelGroupTeam1.text += TeamManager.CountryName(item.Team0-1) +"\n";
 				labelGroupTeam2.text += TeamManager.CountryName(item.Team1-1) +"\n";
 				if(TeamManager.ScheduleData[i].Finished == 1)
@@ -396,8 +395,8 @@ public class UISchedule : UIBase
 					labelTotalbetRate[index,0].text= string.Format(TextConst.S(135),item.Sum0);
 					labelTotalbetRate[index,1].text= string.Format(TextConst.S(135),item.Sum1);
 					labelTotalbetRate[index,2].text= string.Format(TextConst.S(135),item.Sum2);
-					spriteTeamFlag[index,0].spriteName=TeamManager.CountryFlag(item.Team0);
-					spriteTeamFlag[index,1].spriteName=TeamManager.CountryFlag(item.Team1);
+					spriteTeamFlag[index,0].spriteName=TeamManager.CountryFlag(item.Team0-1);
+					spriteTeamFlag[index,1].spriteName=TeamManager.CountryFlag(item.Team1-1);
 
 					index++;
 				}
@@ -694,8 +693,8 @@ public class UISchedule : UIBase
 						lb.text = kind;
 
 						labelBetAwards.Add(lb);
-						GameObject.Find(i.ToString() + "/SpriteFlag0").GetComponent<UISprite>().spriteName=TeamManager.CountryFlag(item.Team0);
-						GameObject.Find(i.ToString() + "/SpriteFlag1").GetComponent<UISprite>().spriteName=TeamManager.CountryFlag(item.Team1);
+						GameObject.Find(i.ToString() + "/SpriteFlag0").GetComponent<UISprite>().spriteName=TeamManager.CountryFlag(item.Team0-1);
+						GameObject.Find(i.ToString() + "/SpriteFlag1").GetComponent<UISprite>().spriteName=TeamManager.CountryFlag(item.Team1-1);
 
 						bets.GetComponent<UIDragCamera>().draggableCamera = CameraSchedule;
 						bets.transform.parent = SrollViewSchedule.transform;
@@ -757,8 +756,8 @@ public class UISchedule : UIBase
 					              item.Month,
 					              item.Date,
 					              item.Hour);		
-					GameObject.Find("UI2D/UISchedule/Window/Page3/"+i.ToString()+"/SpriteFlag0").GetComponent<UISprite>().spriteName = TeamManager.CountryFlag(item.Team0);
-					GameObject.Find("UI2D/UISchedule/Window/Page3/"+i.ToString()+"/SpriteFlag1").GetComponent<UISprite>().spriteName = TeamManager.CountryFlag(item.Team1);
+					GameObject.Find("UI2D/UISchedule/Window/Page3/"+i.ToString()+"/SpriteFlag0").GetComponent<UISprite>().spriteName = TeamManager.CountryFlag(item.Team0-1);
+					GameObject.Find("UI2D/UISchedule/Window/Page3/"+i.ToString()+"/SpriteFlag1").GetComponent<UISprite>().spriteName = TeamManager.CountryFlag(item.Team1-1);
 					GameObject.Find("UI2D/UISchedule/Window/Page3/"+i.ToString() +"/UILabelTeam1").GetComponent<UILabel>().text =
 						TeamManager.CountryName(item.Team0-1);
 					GameObject.Find("UI2D/UISchedule/Window/Page3/"+i.ToString() +"/UILabelTeam2").GetComponent<UILabel>().text =
