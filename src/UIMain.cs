@@ -378,6 +378,7 @@ public class UIMain : UIBase {
 	}
 	
 	public void OnPVP() {
+		UISchedule.Get.LoadSchedule();
 	}
 	
 	public void OnStore() {
