@@ -3,21 +3,9 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class BetsTests : IDisposable
+public class BetsTests
 {
     const string Event = "UISchedule/Window/GameEvent/";
-
-    // The loading bar counts a team that has an Identifier as loaded: a team left by another test
-    // would close a new device's loading into the hub.
-    public BetsTests()
-    {
-        TeamManager.Team = new TTeam(0);
-    }
-
-    public void Dispose()
-    {
-        TeamManager.Team = new TTeam(0);
-    }
 
     // A new device's team of country 5 (300 diamonds), on the hub; then the hub's PVP button opens the
     // schedule once DataLoader has fetched schedule.json from the data host.
