@@ -145,6 +145,7 @@ private const int Diamond_StoreMax = 600;
 
         Camera2D = GameObject.Find("UI2D/2DCamera");
         CameraTop = GameObject.Find("UI2D/TopCamera");
+        RankCamera = UIRank.transform.Find("RankCamera").GetComponent<UIDraggableCamera>();
 
         TeamManager.LanguageKind = 0;
         switch (Application.systemLanguage)
@@ -1335,6 +1336,9 @@ private const int Diamond_StoreMax = 600;
 
 	public void OnDayGift()
 	{
+		WWWForm form = new WWWForm();
+		form.AddField("sessionID", TeamManager.Team.sessionID);
+		StartCoroutine(waitDayGift(new WWW("http://game-server.example/daygift", form.data, cookieDictionary)));
 	}
 
 	public void OnIncrease()

@@ -375,7 +375,9 @@ public class UIMain : UIBase {
 	public void OnStore() {
 	}
 	
-	public void OnSocial() {}
+	public void OnSocial() {
+		UIController.Get.OnRank();
+	}
 	
 	public void OnMoneyTweenFinish(){
 		LabelMoney.transform.localScale = Vector3.one;
