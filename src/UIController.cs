@@ -675,6 +675,7 @@ private const int Diamond_StoreMax = 600;
             if (www.text == "1")
             {
                 OnLogout();
+                TeamManager.DownloadGameData();
 
                 WWWForm form = new WWWForm();
                 form.AddField("Identifier", SystemInfo.deviceUniqueIdentifier);
