@@ -385,7 +385,9 @@ public class UIMain : UIBase {
 		UIMall.Get.OnOpenMall();
 	}
 	
-	public void OnSocial() {}
+	public void OnSocial() {
+		UIController.Get.OnRank();
+	}
 	
 	public void OnMoneyTweenFinish(){
 		LabelMoney.transform.localScale = Vector3.one;
