@@ -8,13 +8,12 @@ public class SocialTests : IDisposable
 {
     private static readonly Color Own = new Color32(27, 184, 80, 255);
 
-    // The next test's game starts as a new device's: signed out of Facebook, with no team yet.
+    // The next test's game starts signed out of Facebook.
     public void Dispose()
     {
         FB.Logout();
         foreach (string name in new[] { "FB_USER_ID", "FB_USER_NAME", "FB_FRIENDS" })
             Environment.SetEnvironmentVariable(name, null);
-        TeamManager.Team = new TTeam(0);
     }
 
     // A new device (signed in to the Facebook stand-in as fbUser with those friends) whose created team
@@ -25,7 +24,6 @@ public class SocialTests : IDisposable
         Environment.SetEnvironmentVariable("FB_USER_ID", fbUser);
         Environment.SetEnvironmentVariable("FB_USER_NAME", name + " FB");
         Environment.SetEnvironmentVariable("FB_FRIENDS", friends);
-        TeamManager.Team = new TTeam(0); // a new device's game has no team yet
         Game.Start("social");
         Game.Press("UICountry/Window/Countrys/5");
         Game.Frames(1);
