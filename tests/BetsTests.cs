@@ -11,11 +11,7 @@ public class BetsTests
     // schedule once DataLoader has fetched schedule.json from the data host.
     static void OpenSchedule(string device)
     {
-        Game.Start(device);
-        Game.Press("UICountry/Window/Countrys/5");
-        Game.Frames(1);
-        Game.Press("UICountry/Window/Detail/Finish");
-        Game.Until(() => UIMain.Visible && TeamManager.Team.Lv > 0);
+        Game.NewTeam(device);
         TeamManager.ScheduleData = null;
         Game.Press("UIMain/TopRight/1");
         Game.Until(() => TeamManager.ScheduleData != null && UISchedule.Visible);

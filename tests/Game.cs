@@ -31,6 +31,23 @@ public static class Game
         return controller;
     }
 
+    /// <summary>Starts the game for a new device that creates its team (the Netherlands), on the hub.</summary>
+    public static UIController NewTeam(string device)
+    {
+        UIController controller = Start(device);
+        Press("UICountry/Window/Countrys/5");
+        Press("UICountry/Window/Detail/Finish");
+        Until(() => UIMain.Visible && TeamManager.Team.Lv > 0 && !UIWaitingHttp.Visible);
+        return controller;
+    }
+
+    /// <summary>Whether the object at path exists and is active.</summary>
+    public static bool Shown(string path)
+    {
+        GameObject obj = Scene.Lookup(path);
+        return obj != null && obj.activeInHierarchy;
+    }
+
     /// <summary>Runs frames until the condition holds, with real time passing for the server's answers.</summary>
     public static void Until(Func<bool> condition, double seconds = 20)
     {

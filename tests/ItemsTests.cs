@@ -11,16 +11,6 @@ public class ItemsTests
     private const string Info = Window + "Page0/ItemInformation/";
     private const string Cards = Window + "Page1/TeamInfoView/Anchor/TeamInfoOffset/";
 
-    // A new device that creates the Netherlands (country 5).
-    private static void created(string device)
-    {
-        Game.Start(device);
-        Game.Press("UICountry/Window/Countrys/5");
-        Game.Frames(1);
-        Game.Press("UICountry/Window/Detail/Finish");
-        Game.Until(() => UIMain.Visible);
-    }
-
     // The team's bag as if it had got these items, on the server and in the game alike.
     private static void give(params TItem[] items)
     {
@@ -34,30 +24,25 @@ public class ItemsTests
         return Server.Accounts[SystemInfo.deviceUniqueIdentifier];
     }
 
-    private static bool active(string path)
-    {
-        GameObject obj = Scene.Lookup(path);
-        return obj != null && obj.activeInHierarchy;
-    }
 
     [Fact]
     public void SettingOpensTheBagWhereAChestIsOpenedAndExitReturnsToTheHub()
     {
-        created("bag");
+        Game.NewTeam("bag");
         give(new TItem { ID = 301, Num = 1, Color = 2 }, new TItem { ID = 401, Num = 2 });
 
         Game.Press("UIMain/TopLeft/Setting");
 
         Assert.True(UITeamManage.Visible);
         Assert.False(Scene.Lookup("PlayerModels").activeInHierarchy);
-        Assert.True(active(Window + "Page0"));
-        Assert.False(active(Window + "Back"));
-        Assert.Equal(TeamManager.Team.MaxItemNum, Enumerable.Range(0, 30).Count(i => active(Cells + i)));
+        Assert.True(Game.Shown(Window + "Page0"));
+        Assert.False(Game.Shown(Window + "Back"));
+        Assert.Equal(TeamManager.Team.MaxItemNum, Enumerable.Range(0, 30).Count(i => Game.Shown(Cells + i)));
         Assert.Equal("ui_item_401", Scene.Lookup(Cells + "1/UISprite").GetComponent<UISprite>().spriteName);
         Assert.Equal("2", Game.Label(Cells + "1/Count"));
         Assert.Equal(string.Empty, Game.Label(Cells + "0/Count"));
         Assert.Equal(Color.blue, Scene.Lookup(Cells + "0/Color").GetComponent<UISprite>().color);
-        Assert.False(active(Cells + "2/Color"));
+        Assert.False(Game.Shown(Cells + "2/Color"));
 
         Game.Press(Cells + "1");
         Assert.Equal(TeamManager.ItemName(401), Game.Label(Info + "ItemName"));
@@ -75,7 +60,7 @@ public class ItemsTests
         Assert.Equal(string.Format(TextConst.S(72), TeamManager.ItemName(got)), Game.Label("UIHint/Label"));
         Assert.Equal("1", Game.Label(Cells + "1/Count"));
         Assert.Equal("ui_item_" + got, Scene.Lookup(Cells + "2/UISprite").GetComponent<UISprite>().spriteName);
-        Assert.False(active(Info));
+        Assert.False(Game.Shown(Info));
         Assert.Equal(TeamManager.Team.Items.Select(i => i.ID), account().Team.Items.Select(i => i.ID));
 
         Game.Press(Window + "Exit");
@@ -87,7 +72,7 @@ public class ItemsTests
     [Fact]
     public void APlayerPackBringsANewPlayerOrABookForOneHeld()
     {
-        created("pack");
+        Game.NewTeam("pack");
         give(new TItem { ID = 501, Num = 2 });
         Game.Press("UIMain/TopLeft/Setting");
         TItemData pack = TeamManager.DItems[501];
@@ -110,13 +95,13 @@ public class ItemsTests
         Game.Until(() => TeamManager.Team.Items.Length == 0);
         Assert.Equal(1, TeamManager.Team.Players.Sum(p => p.Books));
         Assert.Equal(5, TeamManager.Team.Players.Length);
-        Assert.False(active(Cells + "0/Color"));
+        Assert.False(Game.Shown(Cells + "0/Color"));
     }
 
     [Fact]
     public void UpgradeConsumesASecondItemOfTheColourAndIsRefusedWithoutOne()
     {
-        created("upgrade");
+        Game.NewTeam("upgrade");
         give(new TItem { ID = 302, Num = 1 }, new TItem { ID = 301, Num = 1 }, new TItem { ID = 301, Num = 1 }, new TItem { ID = 1, Num = 1 });
         Game.Press("UIMain/TopLeft/Setting");
 
@@ -128,18 +113,18 @@ public class ItemsTests
         Assert.Equal(new[] { 302, 301, 1 }, TeamManager.Team.Items.Select(i => i.ID));
         Assert.Equal(1, TeamManager.Team.Items[1].Color);
         Assert.Equal(Color.green, Scene.Lookup(Cells + "1/Color").GetComponent<UISprite>().color);
-        Assert.False(active(Cells + "3/Color"));
+        Assert.False(Game.Shown(Cells + "3/Color"));
 
         Game.Press(Cells + "1");
         Game.Press(Info + "Use");
-        Game.Until(() => active("UIMessage/Window/Message"));
+        Game.Until(() => Game.Shown("UIMessage/Window/Message"));
         Assert.Contains("Basic Shirt", Game.Label("UIMessage/Window/Message"));
         Assert.Equal(1, TeamManager.Team.Items[1].Color);
         Assert.Equal(3, account().Team.Items.Length);
 
         Game.Press("UIMessage/Window/OK");
         Game.Press(Cells + "2");
-        Assert.False(active(Info + "Use"));
+        Assert.False(Game.Shown(Info + "Use"));
         UITeamManage.Get.OnUseItem();
         Assert.Equal(TextConst.S(63), Game.Label("UIMessage/Window/Message"));
     }
@@ -147,7 +132,7 @@ public class ItemsTests
     [Fact]
     public void AFullyHeldCountryCanBeChosenAndAnotherIsRefused()
     {
-        created("country");
+        Game.NewTeam("country");
         TCountry brazil = TeamManager.Countrys[0];
         TPlayerAttribute[] players = new[] { brazil.Id0, brazil.Id1, brazil.Id2, brazil.Id3, brazil.Id4 }
             .Select(id => Server.NewPlayer(id, 0)).Concat(TeamManager.Team.Players).ToArray();
@@ -156,15 +141,15 @@ public class ItemsTests
         Game.Press("UIMain/TopLeft/Setting");
 
         Game.Press(Window + "PageButton/1");
-        Game.Until(() => active(Cards + "0/0"));
+        Game.Until(() => Game.Shown(Cards + "0/0"));
         Assert.Equal(TextConst.S(51), Game.Label(Cards + "0/Players/3/Get"));
         Assert.Equal(string.Empty, Game.Label(Cards + "1/Players/3/Get"));
-        Assert.False(active(Cards + "5/5"));
-        Assert.False(active(Cards + "1/1"));
+        Assert.False(Game.Shown(Cards + "5/5"));
+        Assert.False(Game.Shown(Cards + "1/1"));
 
         Scene.Lookup(Cards + "1/1").SetActive(true);
         Game.Press(Cards + "1/1");
-        Game.Until(() => active("UIMessage/Window/Message"));
+        Game.Until(() => Game.Shown("UIMessage/Window/Message"));
         Assert.Contains(TeamManager.Countrys[1].NameEN, Game.Label("UIMessage/Window/Message"));
         Assert.Equal(5, TeamManager.Team.Country);
 
@@ -172,25 +157,25 @@ public class ItemsTests
         Game.Until(() => TeamManager.Team.Country == 0);
         Assert.Equal(0, account().Team.Country);
         Assert.Equal(TeamManager.CountryFlag(0), Scene.Lookup("UIMain/TopLeft/Country").GetComponent<UISprite>().spriteName);
-        Game.Until(() => active(Cards + "5/5"));
-        Assert.False(active(Cards + "0/0"));
+        Game.Until(() => Game.Shown(Cards + "5/5"));
+        Assert.False(Game.Shown(Cards + "0/0"));
         Assert.Equal(TextConst.S(52), Game.Label(Cards + "0/Country/Fight"));
     }
 
     [Fact]
     public void PagesSwitchBackReturnsToTheBagAndTheLanguageChangesTheTexts()
     {
-        created("language");
+        Game.NewTeam("language");
         Game.Press("UIMain/TopLeft/Setting");
 
         Game.Press(Window + "PageButton/3");
-        Assert.True(active(Window + "Page3"));
-        Assert.False(active(Window + "Page0"));
+        Assert.True(Game.Shown(Window + "Page3"));
+        Assert.False(Game.Shown(Window + "Page0"));
         Game.Press(Window + "Back");
-        Assert.True(active(Window + "Page0"));
-        Assert.False(active(Window + "Back"));
+        Assert.True(Game.Shown(Window + "Page0"));
+        Assert.False(Game.Shown(Window + "Back"));
         Game.Press(Window + "PageButton/3");
-        Assert.True(active(Window + "Page3"));
+        Assert.True(Game.Shown(Window + "Page3"));
 
         Game.Press(Window + "Page3/3");
         Assert.Equal(3, TeamManager.LanguageKind);

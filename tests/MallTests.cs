@@ -7,17 +7,6 @@ public class MallTests
 {
     private const string Slot = "UIMall/Window/StoreView/Anchor/StoreOffset/";
 
-    /// <summary>A new device that has created its team, on the hub.</summary>
-    private static UIController startTeam(string device)
-    {
-        UIController controller = Game.Start(device);
-        Game.Press("UICountry/Window/Countrys/5");
-        Game.Frames(1);
-        Game.Press("UICountry/Window/Detail/Finish");
-        Game.Until(() => UIMain.Visible && !UIWaitingHttp.Visible);
-        return controller;
-    }
-
     private static void open(string button)
     {
         Game.Press(button);
@@ -37,23 +26,18 @@ public class MallTests
         Game.Press("UIDialog/Window/Mode1/Yes");
     }
 
-    private static bool shows(string path)
-    {
-        GameObject obj = Scene.Lookup(path);
-        return obj != null && obj.activeInHierarchy;
-    }
 
     [Fact]
     public void TheMoneyButtonOpensTheMallWhereMoneyIsBoughtWithDiamonds()
     {
-        startTeam("mall-money");
+        Game.NewTeam("mall-money");
         int money = TeamManager.Team.Money, diamond = TeamManager.Team.Diamond, max = TeamManager.MaxMoney();
         open("UIMain/TopLeft/Money");
 
         int[] amounts = { max / 10, max / 2, max - money };
         for (int i = 0; i < 3; i++)
         {
-            Assert.True(shows(Slot + (5 + i)));
+            Assert.True(Game.Shown(Slot + (5 + i)));
             Assert.Equal(amounts[i].ToString(), Game.Label(Slot + (5 + i) + "/Info"));
             Assert.Equal(TeamManager.ComputeMoneyDiamond(amounts[i]).ToString(), Game.Label(Slot + (5 + i) + "/Price"));
         }
@@ -79,7 +63,7 @@ public class MallTests
     [Fact]
     public void TheDiamondAndStoreButtonsOpenTheMallAndAFullTillHidesTheFillUpSlot()
     {
-        startTeam("mall-buttons");
+        Game.NewTeam("mall-buttons");
         open("UIMain/TopLeft/Diamond");
         Assert.Equal((TeamManager.MaxMoney() - TeamManager.Team.Money).ToString(), Game.Label(Slot + "7/Info"));
         Game.Press("UIMall/Window/Close");
@@ -87,14 +71,14 @@ public class MallTests
 
         TeamManager.Team.Money = TeamManager.MaxMoney();
         open("UIMain/TopRight/2");
-        Assert.True(shows(Slot + "6"));
-        Assert.False(shows(Slot + "7"));
+        Assert.True(Game.Shown(Slot + "6"));
+        Assert.False(Game.Shown(Slot + "7"));
     }
 
     [Fact]
     public void ADiamondPackIsLeftUnpaidUntilTheStoreReportsItPaid()
     {
-        UIController controller = startTeam("mall-pack");
+        UIController controller = Game.NewTeam("mall-pack");
         int diamond = TeamManager.Team.Diamond;
         open("UIMain/TopLeft/Diamond");
 
@@ -114,7 +98,7 @@ public class MallTests
     [Fact]
     public void MoneyIsRefusedWithoutTheDiamondsAndCappedAtTheMaximum()
     {
-        startTeam("mall-refused");
+        Game.NewTeam("mall-refused");
         int money = TeamManager.Team.Money, diamond = TeamManager.Team.Diamond, max = TeamManager.MaxMoney();
         open("UIMain/TopLeft/Money");
         int price = TeamManager.ComputeMoneyDiamond(max / 10);
@@ -124,13 +108,13 @@ public class MallTests
         Game.Press(Slot + 5);
         Game.Frames(0.2f);
         Assert.Equal(TextConst.S(117), Game.Label("UIHint/Label"));
-        Assert.False(shows("UIDialog"));
+        Assert.False(Game.Shown("UIDialog"));
 
         // The server knows better than the client: it refuses.
         TeamManager.Team.Diamond = diamond;
         GameServer.Server.Accounts[SystemInfo.deviceUniqueIdentifier].Team.Diamond = price - 1;
         buy(5);
-        Game.Until(() => shows("UIMessage"));
+        Game.Until(() => Game.Shown("UIMessage"));
         Assert.Equal("Not enough diamonds.", Game.Label("UIMessage/Window/Message"));
         Assert.Equal(money, server().Money);
         Assert.Equal(price - 1, server().Diamond);

@@ -11,10 +11,7 @@ public class PlayerTests
     // A new device that creates its team (the Netherlands) and sees the hub.
     static void newTeam(string device)
     {
-        Game.Start(device);
-        Game.Press("UICountry/Window/Countrys/5");
-        Game.Press("UICountry/Window/Detail/Finish");
-        Game.Until(() => UIMain.Visible && TeamManager.Team.Lv == 1);
+        Game.NewTeam(device);
         // Only the Traditional Chinese table has the card's hints (282 to 287).
         TeamManager.LanguageKind = 3;
     }
@@ -24,15 +21,10 @@ public class PlayerTests
         return GameServer.Server.Accounts[SystemInfo.deviceUniqueIdentifier].Team;
     }
 
-    static bool active(string path)
-    {
-        GameObject obj = Scene.Lookup(path);
-        return obj != null && obj.activeInHierarchy;
-    }
 
     static string hint()
     {
-        return active("UI2D/UIHint") ? Game.Label("UIHint/Label") : null;
+        return Game.Shown("UI2D/UIHint") ? Game.Label("UIHint/Label") : null;
     }
 
     // Presses the card's slot and, in the list, the bag item at that index; waits for the answer.
@@ -65,16 +57,16 @@ public class PlayerTests
         Assert.Equal(string.Format(TextConst.S(21), player.Attr.Control), Game.Label(Card + "PlayerData/Attr/5"));
         Assert.Equal("1", Game.Label(Card + "PlayerData/Lv"));
         Assert.Equal("30/100", Game.Label(Card + "PlayerData/Books/LabelBook"));
-        Assert.Equal(new[] { true, true, true, false, false }, Enumerable.Range(0, 5).Select(i => active(Card + "PlayerData/Star/" + i)));
+        Assert.Equal(new[] { true, true, true, false, false }, Enumerable.Range(0, 5).Select(i => Game.Shown(Card + "PlayerData/Star/" + i)));
         Assert.Equal(Color.blue, Scene.Lookup(Card + "PlayerData/PlayerPicture/Color").GetComponent<UISprite>().color);
         Assert.Equal("ui_item_304", Scene.Lookup(Card + "Item/3/ItemPic").GetComponent<UISprite>().spriteName);
         Assert.Equal(string.Empty, Game.Label(Card + "Item/3/Label"));
-        Assert.False(active(Card + "Item/3/Add"));
+        Assert.False(Game.Shown(Card + "Item/3/Add"));
         for (int i = 0; i < 5; i++)
             if (i != 3)
                 Assert.Equal(TextConst.S(240 + i), Game.Label(Card + "Item/" + i + "/Label"));
         // The bag holds a Lv 1 item of kinds 1 and 2, a Lv 10 item of kind 3 and none of kind 5.
-        Assert.Equal(new[] { true, true, false, false }, new[] { 0, 1, 2, 4 }.Select(i => active(Card + "Item/" + i + "/Add")));
+        Assert.Equal(new[] { true, true, false, false }, new[] { 0, 1, 2, 4 }.Select(i => Game.Shown(Card + "Item/" + i + "/Add")));
 
         Game.Press(Card + "Exit/Button");
         Game.Frames(0.1f);
@@ -146,7 +138,7 @@ public class PlayerTests
         // A slot that only the card thinks is filled: the server refuses.
         TeamManager.Team.Players[0].Equipments[4] = 305;
         Game.Press(Card + "Item/Upgrade");
-        Game.Until(() => active("UI2D/UIMessage"));
+        Game.Until(() => Game.Shown("UI2D/UIMessage"));
         Assert.Equal("The player needs all five pieces of equipment.", Game.Label("UIMessage/Window/Message"));
         Assert.Equal(0, TeamManager.Team.Players[0].Color);
         Assert.Equal(0, server().Players[0].Color);
@@ -196,12 +188,12 @@ public class PlayerTests
         Assert.Equal(5, server().Players[4].Books);
         Assert.Equal(star + 1, server().Players[4].Star);
         Assert.Equal("5/" + GameConst.GetUpgradeStarCount(star + 1, 1), Game.Label(Card + "PlayerData/Books/LabelBook"));
-        Assert.True(active(Card + "PlayerData/Star/" + (star + 1)));
+        Assert.True(Game.Shown(Card + "PlayerData/Star/" + (star + 1)));
 
         // Books the server does not know of: it refuses, and the card stays as it was.
         TeamManager.Team.Players[4].Books = 500;
         Game.Press(Card + "PlayerData/Books/Upgrade");
-        Game.Until(() => active("UI2D/UIMessage"));
+        Game.Until(() => Game.Shown("UI2D/UIMessage"));
         Assert.Equal("The player has too few books.", Game.Label("UIMessage/Window/Message"));
         Assert.Equal(star + 1, TeamManager.Team.Players[4].Star);
         Assert.Equal(star + 1, server().Players[4].Star);

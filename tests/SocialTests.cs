@@ -24,11 +24,7 @@ public class SocialTests : IDisposable
         Environment.SetEnvironmentVariable("FB_USER_ID", fbUser);
         Environment.SetEnvironmentVariable("FB_USER_NAME", name + " FB");
         Environment.SetEnvironmentVariable("FB_FRIENDS", friends);
-        Game.Start("social");
-        Game.Press("UICountry/Window/Countrys/5");
-        Game.Frames(1);
-        Game.Press("UICountry/Window/Detail/Finish");
-        Game.Until(() => UIMain.Visible);
+        Game.NewTeam("social");
         GameServer.Account account = GameServer.Server.Accounts[TeamManager.Team.Identifier];
         lock (GameServer.Server.Accounts)
         {

@@ -7,11 +7,6 @@ using Xunit;
 
 public class TeamTests
 {
-    private static bool Shown(string path)
-    {
-        GameObject obj = Scene.Lookup(path);
-        return obj != null && obj.activeInHierarchy;
-    }
 
     private static void OnServer(Action<Account> change)
     {
@@ -25,14 +20,6 @@ public class TeamTests
             return Server.Accounts[TeamManager.Team.Identifier].Team;
     }
 
-    private static void NewTeam(string device)
-    {
-        Game.Start(device);
-        Game.Press("UICountry/Window/Countrys/5");
-        Game.Press("UICountry/Window/Detail/Finish");
-        Game.Until(() => UIMain.Visible);
-    }
-
     [Fact]
     public void PickingACountryShowsItsPlayersAndFinishCreatesTheTeam()
     {
@@ -41,7 +28,7 @@ public class TeamTests
         int[] ids = { country.Id0, country.Id1, country.Id2, country.Id3, country.Id4 };
 
         Game.Press("UICountry/Window/Countrys/5");
-        Assert.False(Shown("UICountry/Window/Countrys"));
+        Assert.False(Game.Shown("UICountry/Window/Countrys"));
         Assert.Equal(TeamManager.CountryName(5), Game.Label("UICountry/Window/Detail/CountryInfo/Name"));
         for (int k = 0; k < 5; k++)
         {
@@ -58,8 +45,8 @@ public class TeamTests
         }
 
         Game.Press("UICountry/Window/Detail/Back");
-        Assert.True(Shown("UICountry/Window/Countrys/5"));
-        Assert.False(Shown("UICountry/Window/Detail"));
+        Assert.True(Game.Shown("UICountry/Window/Countrys/5"));
+        Assert.False(Game.Shown("UICountry/Window/Detail"));
 
         Game.Press("UICountry/Window/Countrys/5");
         Game.Press("UICountry/Window/Detail/Finish");
@@ -89,9 +76,9 @@ public class TeamTests
     {
         Game.Start("no-country");
         Game.Press("UICountry/Window/Countrys/33");
-        Assert.False(Shown("UICountry/Window/Detail"));
+        Assert.False(Game.Shown("UICountry/Window/Detail"));
         UICountry.Get.OnCreateTeam();
-        Game.Until(() => Shown("UIMessage/Window/Message"));
+        Game.Until(() => Game.Shown("UIMessage/Window/Message"));
 
         Assert.Equal("This country does not exist.", Game.Label("UIMessage/Window/Message"));
         Assert.Equal(0, TeamManager.Team.Lv);
@@ -102,7 +89,7 @@ public class TeamTests
     [Fact]
     public void TheHubShowsTheTeamAndRegainsPowerOverTime()
     {
-        NewTeam("hub");
+        Game.NewTeam("hub");
         TTeam team = TeamManager.Team;
         Assert.Equal(string.Empty, Game.Label("UIMain/TopLeft/TeamName/Label"));
         Assert.Equal("1", Game.Label("UIMain/TopLeft/Lv/Label"));
@@ -126,7 +113,7 @@ public class TeamTests
     [Fact]
     public void APollReportingAnAttackShowsItAndSetsMoneyAndPopularity()
     {
-        NewTeam("polling");
+        Game.NewTeam("polling");
         int money = TeamManager.Team.Money;
         string identifier = TeamManager.Team.Identifier;
         TeamManager.Team = new TTeam(0);
@@ -138,11 +125,11 @@ public class TeamTests
 
         Stopwatch clock = Stopwatch.StartNew();
         Game.Until(() => clock.Elapsed.TotalSeconds > 1.5);
-        Assert.False(Shown("UIMessage"));
+        Assert.False(Game.Shown("UIMessage"));
         Assert.Equal(money, TeamManager.Team.Money);
 
         Server.Attack(identifier, new TAttackInfo { AttackTeam = "Lions", Score1 = 1, Score2 = 3, Money = -200, Popularity = 7 });
-        Game.Until(() => Shown("UIMessage"));
+        Game.Until(() => Game.Shown("UIMessage"));
 
         Assert.Equal(string.Format(TextConst.S(36), "Lions", TextConst.S(37)), Game.Label("UIMessage/Window/Message"));
         Assert.Equal(money - 200, TeamManager.Team.Money);
@@ -153,16 +140,16 @@ public class TeamTests
     [Fact]
     public void TheTeamNameIsSentAndTheHubShowsTheServersAnswer()
     {
-        NewTeam("team-name");
+        Game.NewTeam("team-name");
         Game.Press("UIMain/TopLeft/TeamName");
-        Assert.True(Shown("UITeamName/Window"));
+        Assert.True(Game.Shown("UITeamName/Window"));
         Assert.Equal(string.Empty, UITeamName.Get.EditTeamName.value);
 
         Assert.True(Scene.Type("UITeamName/Window/TeamNameEdit", "Tigers"));
         Game.Press("UITeamName/Window/Finish");
         Game.Until(() => Game.Label("UIMain/TopLeft/TeamName/Label") == "Tigers");
 
-        Assert.False(Shown("UITeamName/Window"));
+        Assert.False(Game.Shown("UITeamName/Window"));
         Assert.Equal("Tigers", TeamManager.Team.TeamName);
         Assert.Equal("Tigers", ServerTeam().TeamName);
         Game.Press("UIMain/TopLeft/TeamName");
@@ -172,7 +159,7 @@ public class TeamTests
     [Fact]
     public void AnEmptyOrBadLengthTeamNameShowsItsMessageWithoutARequest()
     {
-        NewTeam("bad-name");
+        Game.NewTeam("bad-name");
         Game.Press("UIMain/TopLeft/TeamName");
         string[] names = { string.Empty, "A", new string('x', 21) };
         int[] messages = { 98, 99, 99 };
@@ -180,7 +167,7 @@ public class TeamTests
         {
             Scene.Type("UITeamName/Window/TeamNameEdit", names[i]);
             Game.Press("UITeamName/Window/Finish");
-            Assert.True(Shown("UIMessage"));
+            Assert.True(Game.Shown("UIMessage"));
             Assert.Equal(TextConst.S(messages[i]), Game.Label("UIMessage/Window/Message"));
             Game.Press("UIMessage/Window/OK");
         }
@@ -194,7 +181,7 @@ public class TeamTests
     [Fact]
     public void BuyingPowerConfirmsThePriceAndShowsTheNewPowerAndDiamonds()
     {
-        NewTeam("buy-power");
+        Game.NewTeam("buy-power");
         int diamond = TeamManager.Team.Diamond, power = TeamManager.Team.Power;
         Game.Press("UIMain/TopLeft/Power");
         Assert.Equal(TextConst.S(278), Game.Label("UIDialog/Window/Header/Title"));
@@ -212,7 +199,7 @@ public class TeamTests
     [Fact]
     public void BuyingPowerWithoutTheDiamondsIsRefusedAndTenBuysShowTheHint()
     {
-        NewTeam("no-power");
+        Game.NewTeam("no-power");
         OnServer(a => { a.Team.PowerBuyCount = 4; a.Team.Diamond = 149; });
         TeamManager.Team.PowerBuyCount = 4;
         TeamManager.Team.Diamond = 149;
@@ -220,7 +207,7 @@ public class TeamTests
         Game.Press("UIMain/TopLeft/Power");
         Assert.Equal(string.Format(TextConst.S(279), 150, 120, 4, 10), Game.Label("UIDialog/Window/LabelDialog"));
         Game.Press("UIDialog/Window/Mode1/Yes");
-        Game.Until(() => Shown("UIMessage"));
+        Game.Until(() => Game.Shown("UIMessage"));
 
         Assert.Equal("Not enough diamonds.", Game.Label("UIMessage/Window/Message"));
         Assert.Equal(149, ServerTeam().Diamond);
@@ -230,6 +217,6 @@ public class TeamTests
         TeamManager.Team.PowerBuyCount = 10;
         Game.Press("UIMain/TopLeft/Power");
         Assert.Equal(TextConst.S(280), Game.Label("UIHint/Label"));
-        Assert.False(Shown("UIDialog/Window"));
+        Assert.False(Game.Shown("UIDialog/Window"));
     }
 }
