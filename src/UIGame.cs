@@ -717,6 +717,7 @@ public class UIGame : UIBase
             }
             // The information panel, which has its own exit button, is shown only while paused.
             UIGameInformation.SetActive(Time.timeScale == 0);
+            Game.IsPause = Time.timeScale == 0;
             labelGameInformation.text = string.Empty;
 
         }
