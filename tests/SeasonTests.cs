@@ -3,34 +3,15 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-public class SeasonTests : IDisposable
+public class SeasonTests
 {
     private const string Tab0 = "UIStage/Center/Tabs/Tab0/";
 
-    // No team is left for the next test (see newTeam).
-    public void Dispose()
-    {
-        TeamManager.Team = new TTeam();
-    }
-
-    // A new device (in Traditional Chinese, the one table with the stage texts) that created team 5. A
-    // team left from the last test would close the loading bar (by its Identifier) before the login answers.
+    // A new device that created team 5, in Traditional Chinese (the one table with the stage texts).
     private static void newTeam(string device)
     {
-        TeamManager.Team = new TTeam();
-        string lang = Environment.GetEnvironmentVariable("LANG");
-        Environment.SetEnvironmentVariable("LANG", "zh_TW.UTF-8");
-        Game.Start(device);
-        Environment.SetEnvironmentVariable("LANG", lang);
-        Game.Press("UICountry/Window/Countrys/5");
-        Game.Press("UICountry/Window/Detail/Finish");
-        Game.Until(() => UIMain.Visible);
-    }
-
-    private static bool shown(string path)
-    {
-        GameObject obj = Scene.Lookup(path);
-        return obj != null && obj.activeInHierarchy;
+        Game.NewTeam(device);
+        TeamManager.LanguageKind = 3;
     }
 
     // From the hub (or the result screen's Next Stage), the stage's Start, up to the match screen.
@@ -39,7 +20,7 @@ public class SeasonTests : IDisposable
         Game.Press(button);
         if (button == "UIMain/TopRight/0")
             Game.Press(Tab0 + "Button/Start");
-        Game.Until(() => UIGame.Visible && shown("UIGame/UIGameStart/Start") && shown("Field"));
+        Game.Until(() => UIGame.Visible && Game.Shown("UIGame/UIGameStart/Start") && Game.Shown("Field"));
         return UIGame.Get.Game;
     }
 
@@ -61,7 +42,7 @@ public class SeasonTests : IDisposable
         for (int i = 0; i < 3; i++)
             goal(game, name);
         Assert.Equal(3, UIGame.Get.Scores.Max());
-        Game.Until(() => shown("UIGame/UIGameResult/Money"));
+        Game.Until(() => Game.Shown("UIGame/UIGameResult/Money"));
     }
 
     [Fact]
@@ -81,8 +62,8 @@ public class SeasonTests : IDisposable
             Assert.Equal(TeamManager.PlayerName(ids[i]), Game.Label(Tab0 + "Players/" + i + "/Header/Label"));
         Assert.Equal("ui_item_" + (team.PVETeams[1].No + 1), Scene.Lookup(Tab0 + "Items/0/UISprite").GetComponent<UISprite>().spriteName);
         Assert.Equal("-6", Game.Label(Tab0 + "Button/Power/Label"));
-        Assert.True(shown(Tab0 + "Button/Start"));
-        Assert.False(shown(Tab0 + "Button/Reset"));
+        Assert.True(Game.Shown(Tab0 + "Button/Start"));
+        Assert.False(Game.Shown(Tab0 + "Button/Reset"));
 
         Game.Press("UIStage/Center/TopLine/Tabs/Tab1");
         for (int i = 0; i < 4; i++)
@@ -119,7 +100,7 @@ public class SeasonTests : IDisposable
 
         TeamManager.Team.Power = 5;
         Game.Press("UIStage/Center/Tabs/Tab1/Reset");
-        Assert.False(shown("UIDialog"));
+        Assert.False(Game.Shown("UIDialog"));
         Assert.Equal(string.Format(TextConst.S(167), 6), Game.Label("UIHint/Label"));
     }
 
@@ -143,7 +124,7 @@ public class SeasonTests : IDisposable
         {
             changes += game.BallOwner && game.BallOwner.Team != owner ? 1 : 0;
             owner = game.BallOwner ? game.BallOwner.Team : owner;
-            return shown("UIGame/UIGameResult");
+            return Game.Shown("UIGame/UIGameResult");
         }, 60);
 
         int[] scores = UIGame.Get.Scores;
@@ -160,7 +141,7 @@ public class SeasonTests : IDisposable
         Assert.Equal((enemy.No, scores[0], scores[1]), (played.No2, played.Score1, played.Score2));
         Assert.All(TeamManager.Team.PVETeams, t => Assert.Single(t.Games));
         Assert.Equal(money + (scores[0] > scores[1] ? 500 : 100), TeamManager.Team.Money);
-        Assert.Equal(scores[0] > scores[1], shown("UIGame/UIGameResult/NextStage"));
+        Assert.Equal(scores[0] > scores[1], Game.Shown("UIGame/UIGameResult/NextStage"));
     }
 
     [Fact]
@@ -174,11 +155,11 @@ public class SeasonTests : IDisposable
 
         Assert.Equal(new[] { 1, 0 }, UIGame.Get.Scores);
         Assert.Equal("1", Game.Label("UIGame/TopInfo/Score0/Score"));
-        Assert.True(shown("UIGame/Goal"));
+        Assert.True(Game.Shown("UIGame/Goal"));
         Assert.True(Scene.Lookup("Goal(Clone)").GetComponent<ParticleSystem>().isPlaying);
         Assert.Equal(1, game.BallOwner.Team);
         Assert.True(Vector3.Distance(game.Ball.transform.position, Vector3.zero) < 2);
-        Assert.True(shown("UIGame/Turn0"));
+        Assert.True(Game.Shown("UIGame/Turn0"));
         Assert.Equal(game.BallOwner.gameObject, game.Ball.Owner);
 
         UIGame.Get.GameTime = 0.1f;
@@ -206,7 +187,7 @@ public class SeasonTests : IDisposable
         Vector3 ball = game.Ball.transform.position;
         Game.Frames(1);
         Assert.Equal(0, Time.timeScale);
-        Assert.True(game.IsPause && shown("UIGame/UIGameInformation"));
+        Assert.True(game.IsPause && Game.Shown("UIGame/UIGameInformation"));
         Assert.Equal(ball, game.Ball.transform.position);
         Game.Press("UIGame/RoomIn");
         Assert.Equal("Room\nIn", Game.Label("UIGame/RoomIn/Label"));
@@ -243,8 +224,8 @@ public class SeasonTests : IDisposable
             Assert.Equal(cups[i], TeamManager.Team.PVECup.Length);
             Assert.Equal(counts[i], TeamManager.Team.FightCount);
             Assert.Equal(TeamManager.GetPVETitle(counts[i]), Game.Label("UIGame/UIGameResult/NextGame"));
-            Assert.True(shown("UIGame/UIGameResult/ItemAward0"));
-            Assert.Equal(i < 6, shown("UIGame/UIGameResult/NextStage"));
+            Assert.True(Game.Shown("UIGame/UIGameResult/ItemAward0"));
+            Assert.Equal(i < 6, Game.Shown("UIGame/UIGameResult/NextStage"));
             if (i < 6)
                 startMatch("UIGame/UIGameResult/NextStage");
         }
@@ -260,16 +241,16 @@ public class SeasonTests : IDisposable
         GameController game = startMatch();
         finish(game, "Goal0");
         Assert.Equal(TextConst.S(77), Game.Label("UIGame/UIGameResult/GameResultText"));
-        Assert.False(shown("UIGame/UIGameResult/NextStage"));
+        Assert.False(Game.Shown("UIGame/UIGameResult/NextStage"));
 
         Game.Press("UIGame/UIGameResult/Exit");
         Game.Press("UIMain/TopRight/0");
-        Assert.True(shown(Tab0 + "Button/Reset"));
-        Assert.False(shown(Tab0 + "Button/Start"));
+        Assert.True(Game.Shown(Tab0 + "Button/Reset"));
+        Assert.False(Game.Shown(Tab0 + "Button/Start"));
         Assert.Equal(TeamManager.GetPVETitle(8), Game.Label(Tab0 + "Title/Label"));
         Game.Press(Tab0 + "Button/Reset");
         Game.Press("UIDialog/Window/Mode1/Yes");
-        Game.Until(() => shown(Tab0 + "Button/Start"));
+        Game.Until(() => Game.Shown(Tab0 + "Button/Start"));
         Assert.Equal(0, TeamManager.Team.FightCount);
     }
 
@@ -319,6 +300,6 @@ public class SeasonTests : IDisposable
 
         TeamManager.Team.FightCount = -1;
         Assert.False(TeamManager.CheckPVEPower());
-        Assert.False(shown("UIDialog"));
+        Assert.False(Game.Shown("UIDialog"));
     }
 }
