@@ -218,11 +218,6 @@ namespace UnityEngine
         {
             Player.StartCoroutine(this, routine);
         }
-
-        public void StopAllCoroutines()
-        {
-            Player.StopCoroutines(this);
-        }
     }
 
     public sealed class GameObject : Object

@@ -10,19 +10,18 @@ namespace UnityEngine
     {
         public Vector3 velocity { get; set; }
         public bool isKinematic { get; set; }
-        public float mass { get; set; } = 1;
 
+        /// <summary>A force over one step on a body of mass 1.</summary>
         public void AddForce(Vector3 force)
         {
             if (!isKinematic)
-                velocity = velocity + force * (Player.Step / mass);
+                velocity = velocity + force * Player.Step;
         }
     }
 
     public class Collider : Component
     {
         public bool isTrigger { get; set; }
-        public Vector3 center { get; set; }
 
         // The collider's world-space box; a plain Collider has no shape and touches nothing.
         internal virtual bool Bounds(out Vector3 min, out Vector3 max)
@@ -33,7 +32,7 @@ namespace UnityEngine
 
         internal Vector3 worldCenter
         {
-            get { return transform.TransformPoint(center); }
+            get { return transform.position; }
         }
     }
 

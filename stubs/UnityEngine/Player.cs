@@ -163,11 +163,6 @@ namespace UnityEngine
                 routines.Add(routine);
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner)
-        {
-            routines.RemoveAll(r => r.Owner == owner);
-        }
-
         // Moves a routine to its next yield; false once it has ended or failed.
         private static bool advance(Routine routine)
         {

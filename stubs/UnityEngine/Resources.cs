@@ -139,12 +139,10 @@ namespace UnityEngine
     {
         public AudioClip clip { get; set; }
         public bool loop { get; set; }
-        public bool isPlaying { get; private set; }
 
-        /// <summary>Plays the clip; without one there is nothing to play.</summary>
+        /// <summary>Plays the clip; nothing is heard here.</summary>
         public void Play()
         {
-            isPlaying = clip;
         }
     }
 }
