@@ -5,7 +5,7 @@
 set -e
 cd "$(dirname "$0")"
 port="${GAME_SERVER_PORT:-5080}"
-dotnet build Futsal.slnx -nologo -v q >&2
+dotnet build Futsal.slnx -nologo -v q -clp:ErrorsOnly >&2
 GAME_SERVER_PORT=$port dotnet stubs/GameServer/bin/Debug/net10.0/GameServer.dll >&2 &
 server=$!
 trap 'kill $server 2>/dev/null' EXIT
