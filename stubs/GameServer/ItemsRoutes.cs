@@ -95,13 +95,9 @@ namespace GameServer
         private static object changeCountry(HttpContext ctx, Account account, IFormCollection form)
         {
             TTeam team = created(account).Team;
-            int no = number(form, "Country");
-            if (no < 0 || no >= Countrys.Length)
-                throw new Refusal("This country does not exist.");
-            TCountry country = Countrys[no];
-            int[] ids = { country.Id0, country.Id1, country.Id2, country.Id3, country.Id4 };
-            if (!ids.All(id => team.Players.Any(p => p.ID == id)))
-                throw new Refusal("Hold all five players of " + country.NameEN + " first.");
+            int no = countryNumber(form, "Country");
+            if (!countryPlayers(no).All(id => team.Players.Any(p => p.ID == id)))
+                throw new Refusal("Hold all five players of " + Countrys[no].NameEN + " first.");
             account.Team.Country = no;
             return no.ToString();
         }

@@ -47,6 +47,12 @@ namespace GameServer
             return round == 3 ? (cup == 14 ? 6 : 7) : round + 3;
         }
 
+        // That many countries other than the team's, drawn at random.
+        private static int[] drawCountries(int except, int count)
+        {
+            return Enumerable.Range(0, Countrys.Length).Where(c => c != except).OrderBy(c => random.Next()).Take(count).ToArray();
+        }
+
         // pvestart: the next fight, its StagePower charged.
         private static object pveStart(HttpContext ctx, Account account, IFormCollection form)
         {
@@ -135,7 +141,7 @@ namespace GameServer
                 groupGame(team.PVETeams, others[0], others[1], play(team.PVETeams[others[1]].No));
                 if (count == 2 && game.Score1 > game.Score2)
                 {
-                    int[] draw = Enumerable.Range(0, Countrys.Length).Where(c => c != team.Country).OrderBy(c => random.Next()).Take(15).ToArray();
+                    int[] draw = drawCountries(team.Country, 15);
                     account.Team.PVECup = Enumerable.Range(0, 8).Select(i => i == 0 ? cupGame(team.Country, draw[0], false) : cupGame(draw[2 * i - 1], draw[2 * i], true)).ToArray();
                 }
             }
@@ -202,7 +208,7 @@ namespace GameServer
             if (team.Power < 6)
                 throw new Refusal("Not enough power.");
             account.Team.Power -= 6;
-            account.Team.PVETeams = NewSeason(team.Country, Enumerable.Range(0, Countrys.Length).Where(c => c != team.Country).OrderBy(c => random.Next()).Take(3).ToArray());
+            account.Team.PVETeams = NewSeason(team.Country, drawCountries(team.Country, 3));
             account.Team.PVECup = new TGameTeam[0];
             fights.Remove(account);
             return new TSeasonResult { Power = account.Team.Power, PVETeams = account.Team.PVETeams, PVECup = account.Team.PVECup };

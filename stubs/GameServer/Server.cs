@@ -263,17 +263,30 @@ namespace GameServer
             return new[] { country }.Concat(others).Select(no => new TGameTeam { No = no, Games = new TGame[0] }).ToArray();
         }
 
+        /// <summary>The country number in the form's field, refused outside the table.</summary>
+        private static int countryNumber(IFormCollection form, string field)
+        {
+            int no = number(form, field);
+            if (no < 0 || no >= Countrys.Length)
+                throw new Refusal("This country does not exist.");
+            return no;
+        }
+
+        /// <summary>The ids of a country's five players, Id0 to Id4.</summary>
+        private static int[] countryPlayers(int no)
+        {
+            TCountry country = Countrys[no];
+            return new[] { country.Id0, country.Id1, country.Id2, country.Id3, country.Id4 };
+        }
+
         // createrole: the chosen country's five players as starters, a season in its World Cup group,
         // starting money, power and diamonds, and one item of each equipment kind.
         private static object createRole(HttpContext ctx, Account account, IFormCollection form)
         {
-            int no = number(form, "No");
-            if (no < 0 || no >= Countrys.Length)
-                throw new Refusal("This country does not exist.");
+            int no = countryNumber(form, "No");
             if (account.Team.Lv > 0)
                 throw new Refusal("The team is already created.");
-            TCountry country = Countrys[no];
-            int[] ids = { country.Id0, country.Id1, country.Id2, country.Id3, country.Id4 };
+            int[] ids = countryPlayers(no);
             account.Team.Country = no;
             account.Team.Jersey = no;
             account.Team.Lv = 1;
