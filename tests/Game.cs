@@ -41,6 +41,12 @@ public static class Game
         return controller;
     }
 
+    /// <summary>The server stand-in's account of the device that is playing.</summary>
+    public static GameServer.Account Account
+    {
+        get { return GameServer.Server.Accounts[SystemInfo.deviceUniqueIdentifier]; }
+    }
+
     /// <summary>Whether the object at path exists and is active.</summary>
     public static bool Shown(string path)
     {

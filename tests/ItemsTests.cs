@@ -16,12 +16,7 @@ public class ItemsTests
     {
         TeamManager.Team.Items = items;
         lock (Server.Accounts)
-            Server.Accounts[SystemInfo.deviceUniqueIdentifier].Team.Items = items.ToArray();
-    }
-
-    private static Account account()
-    {
-        return Server.Accounts[SystemInfo.deviceUniqueIdentifier];
+            Game.Account.Team.Items = items.ToArray();
     }
 
 
@@ -61,7 +56,7 @@ public class ItemsTests
         Assert.Equal("1", Game.Label(Cells + "1/Count"));
         Assert.Equal("ui_item_" + got, Scene.Lookup(Cells + "2/UISprite").GetComponent<UISprite>().spriteName);
         Assert.False(Game.Shown(Info));
-        Assert.Equal(TeamManager.Team.Items.Select(i => i.ID), account().Team.Items.Select(i => i.ID));
+        Assert.Equal(TeamManager.Team.Items.Select(i => i.ID), Game.Account.Team.Items.Select(i => i.ID));
 
         Game.Press(Window + "Exit");
         Assert.True(UIMain.Visible);
@@ -89,7 +84,7 @@ public class ItemsTests
 
         TPlayerAttribute[] held = ids.Select(id => Server.NewPlayer(id, 0)).ToArray();
         TeamManager.Team.Players = held;
-        account().Team.Players = held.ToArray();
+        Game.Account.Team.Players = held.ToArray();
         Game.Press(Cells + "0");
         Game.Press(Info + "Use");
         Game.Until(() => TeamManager.Team.Items.Length == 0);
@@ -120,7 +115,7 @@ public class ItemsTests
         Game.Until(() => Game.Shown("UIMessage/Window/Message"));
         Assert.Contains("Basic Shirt", Game.Label("UIMessage/Window/Message"));
         Assert.Equal(1, TeamManager.Team.Items[1].Color);
-        Assert.Equal(3, account().Team.Items.Length);
+        Assert.Equal(3, Game.Account.Team.Items.Length);
 
         Game.Press("UIMessage/Window/OK");
         Game.Press(Cells + "2");
@@ -137,7 +132,7 @@ public class ItemsTests
         TPlayerAttribute[] players = new[] { brazil.Id0, brazil.Id1, brazil.Id2, brazil.Id3, brazil.Id4 }
             .Select(id => Server.NewPlayer(id, 0)).Concat(TeamManager.Team.Players).ToArray();
         TeamManager.Team.Players = players;
-        account().Team.Players = players.ToArray();
+        Game.Account.Team.Players = players.ToArray();
         Game.Press("UIMain/TopLeft/Setting");
 
         Game.Press(Window + "PageButton/1");
@@ -155,7 +150,7 @@ public class ItemsTests
 
         Game.Press(Cards + "0/0");
         Game.Until(() => TeamManager.Team.Country == 0);
-        Assert.Equal(0, account().Team.Country);
+        Assert.Equal(0, Game.Account.Team.Country);
         Assert.Equal(TeamManager.CountryFlag(0), Scene.Lookup("UIMain/TopLeft/Country").GetComponent<UISprite>().spriteName);
         Game.Until(() => Game.Shown(Cards + "5/5"));
         Assert.False(Game.Shown(Cards + "0/0"));

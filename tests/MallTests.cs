@@ -14,11 +14,6 @@ public class MallTests
         Assert.True(UIMall.Visible);
     }
 
-    private static TTeam server()
-    {
-        return GameServer.Server.Accounts[SystemInfo.deviceUniqueIdentifier].Team;
-    }
-
     private static void buy(int slot)
     {
         Game.Press(Slot + slot);
@@ -49,8 +44,8 @@ public class MallTests
 
         Assert.Equal(money + amounts[1], TeamManager.Team.Money);
         Assert.Equal(diamond - TeamManager.ComputeMoneyDiamond(amounts[1]), TeamManager.Team.Diamond);
-        Assert.Equal(TeamManager.Team.Money, server().Money);
-        Assert.Equal(TeamManager.Team.Diamond, server().Diamond);
+        Assert.Equal(TeamManager.Team.Money, Game.Account.Team.Money);
+        Assert.Equal(TeamManager.Team.Diamond, Game.Account.Team.Diamond);
         Assert.Equal(TeamManager.Team.Money.ToString(), Game.Label("UIMain/TopLeft/Money/Label"));
         Assert.Equal(TeamManager.Team.Diamond.ToString(), Game.Label("UIMain/TopLeft/Diamond/Label"));
 
@@ -86,12 +81,12 @@ public class MallTests
         Game.Frames(1);
         Assert.False(UIWaitingHttp.Visible);
         Assert.Equal(diamond, TeamManager.Team.Diamond);
-        Assert.Equal(diamond, server().Diamond);
+        Assert.Equal(diamond, Game.Account.Team.Diamond);
 
         controller.GetComponent<UnibillDemo>().CompletePurchase();
         Game.Until(() => TeamManager.Team.Diamond != diamond);
         Assert.Equal(diamond + GameServer.Server.PackDiamonds[3], TeamManager.Team.Diamond);
-        Assert.Equal(TeamManager.Team.Diamond, server().Diamond);
+        Assert.Equal(TeamManager.Team.Diamond, Game.Account.Team.Diamond);
         Assert.Equal(TeamManager.Team.Diamond.ToString(), Game.Label("UIMain/TopLeft/Diamond/Label"));
     }
 
@@ -112,17 +107,17 @@ public class MallTests
 
         // The server knows better than the client: it refuses.
         TeamManager.Team.Diamond = diamond;
-        GameServer.Server.Accounts[SystemInfo.deviceUniqueIdentifier].Team.Diamond = price - 1;
+        Game.Account.Team.Diamond = price - 1;
         buy(5);
         Game.Until(() => Game.Shown("UIMessage"));
         Assert.Equal("Not enough diamonds.", Game.Label("UIMessage/Window/Message"));
-        Assert.Equal(money, server().Money);
-        Assert.Equal(price - 1, server().Diamond);
+        Assert.Equal(money, Game.Account.Team.Money);
+        Assert.Equal(price - 1, Game.Account.Team.Diamond);
         Assert.Equal(money, TeamManager.Team.Money);
 
         // More than fills the till: money stops at the maximum, the whole amount is charged.
-        GameServer.Server.Accounts[SystemInfo.deviceUniqueIdentifier].Team.Diamond = diamond;
-        GameServer.Server.Accounts[SystemInfo.deviceUniqueIdentifier].Team.Money = max - 1;
+        Game.Account.Team.Diamond = diamond;
+        Game.Account.Team.Money = max - 1;
         buy(7);
         Game.Until(() => TeamManager.Team.Money != money);
         Assert.Equal(max, TeamManager.Team.Money);

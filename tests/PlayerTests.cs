@@ -16,11 +16,6 @@ public class PlayerTests
         TeamManager.LanguageKind = 3;
     }
 
-    static TTeam server()
-    {
-        return GameServer.Server.Accounts[SystemInfo.deviceUniqueIdentifier].Team;
-    }
-
 
     static string hint()
     {
@@ -81,7 +76,7 @@ public class PlayerTests
         newTeam("equip");
         TItem pro = new TItem { ID = 309, Num = 1 };
         TeamManager.Team.AddItem(pro);
-        GameServer.Server.Accounts[SystemInfo.deviceUniqueIdentifier].Team.AddItem(pro);
+        Game.Account.Team.AddItem(pro);
         Game.Press("UIMain/Bottom/2");
         TPlayerAttribute player = TeamManager.Team.Players[2];
         TeamManager.GetAttribute(ref player);
@@ -96,9 +91,9 @@ public class PlayerTests
         Game.Until(() => !UIEquipment.Visible && !UIWaitingHttp.Visible);
 
         Assert.Equal(new[] { 301, 302, 303, 305, 309 }, TeamManager.Team.Items.Select(i => i.ID));
-        Assert.Equal(new[] { 301, 302, 303, 305, 309 }, server().Items.Select(i => i.ID));
+        Assert.Equal(new[] { 301, 302, 303, 305, 309 }, Game.Account.Team.Items.Select(i => i.ID));
         Assert.Equal(new[] { 0, 0, 0, 304, 0 }, TeamManager.Team.Players[2].Equipments);
-        Assert.Equal(new[] { 0, 0, 0, 304, 0 }, server().Players[2].Equipments);
+        Assert.Equal(new[] { 0, 0, 0, 304, 0 }, Game.Account.Team.Players[2].Equipments);
         Assert.True(UIPlayer.Visible);
         Assert.Equal("ui_item_304", Scene.Lookup(Card + "Item/3/ItemPic").GetComponent<UISprite>().spriteName);
         Assert.Equal(string.Format(TextConst.S(16), player.Attr.Shoot + 2), Game.Label(Card + "PlayerData/Attr/0"));
@@ -117,8 +112,8 @@ public class PlayerTests
 
         Assert.False(UIWaitingHttp.Visible);
         Assert.True(UIEquipment.Visible);
-        Assert.Equal(5, server().Items.Length);
-        Assert.Equal(0, server().Players[0].Equipments[0]);
+        Assert.Equal(5, Game.Account.Team.Items.Length);
+        Assert.Equal(0, Game.Account.Team.Players[0].Equipments[0]);
     }
 
     [Fact]
@@ -133,7 +128,7 @@ public class PlayerTests
         Assert.Equal(TextConst.S(282), hint());
         Game.Frames(1);
         Assert.False(UIWaitingHttp.Visible);
-        Assert.Equal(0, server().Players[0].Color);
+        Assert.Equal(0, Game.Account.Team.Players[0].Color);
 
         // A slot that only the card thinks is filled: the server refuses.
         TeamManager.Team.Players[0].Equipments[4] = 305;
@@ -141,7 +136,7 @@ public class PlayerTests
         Game.Until(() => Game.Shown("UI2D/UIMessage"));
         Assert.Equal("The player needs all five pieces of equipment.", Game.Label("UIMessage/Window/Message"));
         Assert.Equal(0, TeamManager.Team.Players[0].Color);
-        Assert.Equal(0, server().Players[0].Color);
+        Assert.Equal(0, Game.Account.Team.Players[0].Color);
         TeamManager.Team.Players[0].Equipments[4] = 0;
         Game.Press("UIMessage/Window/OK");
 
@@ -149,8 +144,8 @@ public class PlayerTests
         Game.Press(Card + "Item/Upgrade");
         Game.Until(() => TeamManager.Team.Players[0].Color == 1 && !UIWaitingHttp.Visible);
 
-        Assert.Equal(1, server().Players[0].Color);
-        Assert.Equal(new int[5], server().Players[0].Equipments);
+        Assert.Equal(1, Game.Account.Team.Players[0].Color);
+        Assert.Equal(new int[5], Game.Account.Team.Players[0].Equipments);
         Assert.Equal(new int[5], TeamManager.Team.Players[0].Equipments);
         Assert.Equal(Color.green, Scene.Lookup(Card + "PlayerData/PlayerPicture/Color").GetComponent<UISprite>().color);
         for (int i = 0; i < 5; i++)
@@ -165,7 +160,7 @@ public class PlayerTests
         Assert.Equal(TextConst.S(283), hint());
         Game.Frames(1);
         Assert.False(UIWaitingHttp.Visible);
-        Assert.Equal(1, server().Players[0].Color);
+        Assert.Equal(1, Game.Account.Team.Players[0].Color);
     }
 
     [Fact]
@@ -180,13 +175,13 @@ public class PlayerTests
         Assert.Equal(TextConst.S(287), hint());
 
         TeamManager.Team.Players[4].Books = need + 5;
-        server().Players[4].Books = need + 5;
+        Game.Account.Team.Players[4].Books = need + 5;
         Game.Press(Card + "PlayerData/Books/Upgrade");
         Game.Until(() => TeamManager.Team.Players[4].Star == star + 1 && !UIWaitingHttp.Visible);
 
         Assert.Equal(5, TeamManager.Team.Players[4].Books);
-        Assert.Equal(5, server().Players[4].Books);
-        Assert.Equal(star + 1, server().Players[4].Star);
+        Assert.Equal(5, Game.Account.Team.Players[4].Books);
+        Assert.Equal(star + 1, Game.Account.Team.Players[4].Star);
         Assert.Equal("5/" + GameConst.GetUpgradeStarCount(star + 1, 1), Game.Label(Card + "PlayerData/Books/LabelBook"));
         Assert.True(Game.Shown(Card + "PlayerData/Star/" + (star + 1)));
 
@@ -196,7 +191,7 @@ public class PlayerTests
         Game.Until(() => Game.Shown("UI2D/UIMessage"));
         Assert.Equal("The player has too few books.", Game.Label("UIMessage/Window/Message"));
         Assert.Equal(star + 1, TeamManager.Team.Players[4].Star);
-        Assert.Equal(star + 1, server().Players[4].Star);
+        Assert.Equal(star + 1, Game.Account.Team.Players[4].Star);
 
         TeamManager.Team.Players[4].Star = 4;
         Game.Press(Card + "PlayerData/Books/Upgrade");

@@ -25,7 +25,7 @@ public class SocialTests : IDisposable
         Environment.SetEnvironmentVariable("FB_USER_NAME", name + " FB");
         Environment.SetEnvironmentVariable("FB_FRIENDS", friends);
         Game.NewTeam("social");
-        GameServer.Account account = GameServer.Server.Accounts[TeamManager.Team.Identifier];
+        GameServer.Account account = Game.Account;
         lock (GameServer.Server.Accounts)
         {
             account.Team.TeamName = TeamManager.Team.TeamName = name;

@@ -11,13 +11,13 @@ public class TeamTests
     private static void OnServer(Action<Account> change)
     {
         lock (Server.Accounts)
-            change(Server.Accounts[TeamManager.Team.Identifier]);
+            change(Game.Account);
     }
 
     private static TTeam ServerTeam()
     {
         lock (Server.Accounts)
-            return Server.Accounts[TeamManager.Team.Identifier].Team;
+            return Game.Account.Team;
     }
 
     [Fact]
