@@ -27,13 +27,13 @@ public class UIBase : MonoBehaviour
     }
 
     /// <summary>
-    /// Destroys the loaded screen; its instance then tests false and Get loads it again.
+    /// Destroys the loaded screen at once; its instance then tests false and Get loads it again.
     /// </summary>
     protected static void RemoveUI(string uiName)
     {
         GameObject obj = GameObject.Find("UI2D/" + uiName);
         obj.SetActive(false);
-        Destroy(obj);
+        DestroyImmediate(obj);
     }
 
     protected static void SetBtnFun(string path, EventDelegate.Callback callBack)

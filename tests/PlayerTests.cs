@@ -63,6 +63,15 @@ public class PlayerTests
         // The bag holds a Lv 1 item of kinds 1 and 2, a Lv 10 item of kind 3 and none of kind 5.
         Assert.Equal(new[] { true, true, false, false }, new[] { 0, 1, 2, 4 }.Select(i => Game.Shown(Card + "Item/" + i + "/Add")));
 
+        // Another starter's press shows his card in its place.
+        Game.Press("UIMain/Bottom/4");
+        Game.Frames(0.1f);
+        Assert.True(UIPlayer.Visible);
+        TPlayerAttribute fifth = TeamManager.Team.Players[4];
+        TeamManager.GetAttribute(ref fifth);
+        Assert.Equal(string.Format(TextConst.S(16), fifth.Attr.Shoot), Game.Label(Card + "PlayerData/Attr/0"));
+        Assert.Equal(string.Format(TextConst.S(19), fifth.Attr.Power), Game.Label(Card + "PlayerData/Attr/3"));
+
         Game.Press(Card + "Exit/Button");
         Game.Frames(0.1f);
         Assert.False(UIPlayer.Visible);

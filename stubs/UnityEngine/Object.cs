@@ -149,6 +149,13 @@ namespace UnityEngine
             if (!isNull(obj))
                 Player.QueueDestroy(obj);
         }
+
+        /// <summary>Destroys the object (and a GameObject's children and components) at once.</summary>
+        public static void DestroyImmediate(Object obj)
+        {
+            if (!isNull(obj))
+                Player.DestroyNow(obj);
+        }
     }
 
     public class Component : Object

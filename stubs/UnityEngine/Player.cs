@@ -35,7 +35,7 @@ namespace UnityEngine
         public static void Reset()
         {
             foreach (GameObject root in roots.ToArray())
-                destroyNow(root);
+                DestroyNow(root);
             roots.Clear();
             routines.Clear();
             destroyQueue.Clear();
@@ -65,7 +65,7 @@ namespace UnityEngine
             stepRoutines(false);
             stepRoutines(true);
             foreach (Object obj in destroyQueue.ToArray())
-                destroyNow(obj);
+                DestroyNow(obj);
             destroyQueue.Clear();
         }
 
@@ -197,14 +197,14 @@ namespace UnityEngine
             destroyQueue.Add(obj);
         }
 
-        private static void destroyNow(Object obj)
+        internal static void DestroyNow(Object obj)
         {
             if (obj.destroyed)
                 return;
             if (obj is GameObject go)
             {
                 foreach (Transform child in go.transform.children.ToArray())
-                    destroyNow(child.gameObject);
+                    DestroyNow(child.gameObject);
                 foreach (Component c in go.components)
                     c.destroyed = true;
                 if (go.transform.parent != null)
