@@ -8,8 +8,8 @@ public static class Scene
 {
     /// <summary>
     /// UI2D with UIController, UIRoot and UnibillDemo, its two cameras, and the scene objects that
-    /// UIController's inspector fields name: the rank view with its kind and state buttons, grid, camera
-    /// and Facebook panel, and the player store with its bid label, their buttons wired to UIController.
+    /// UIController's inspector fields name: the rank view with its kind and state buttons, grid, camera,
+    /// Facebook panel and Close button, and the player store with its bid label, their buttons wired to UIController.
     /// </summary>
     public static UIController Build()
     {
@@ -30,6 +30,7 @@ public static class Scene
             GameObject.Find("UI2D/UIRank/State/" + state.name + "/Label").GetComponent<UILabel>();
         button("UI2D/UIRank/DayGift", controller.OnDayGift);
         button("UI2D/UIRank/OpenStore", controller.OnOpenStore);
+        button("UI2D/UIRank/Close", () => { controller.UIRank.SetActive(false); UIMain.Get.OnBackToMain(); });
         controller.UISocial = GameObject.Find("UI2D/UIRank/UISocial");
         button("UI2D/UIRank/UISocial/Connect", controller.OnAskFBConnect);
 

@@ -1241,6 +1241,10 @@ private const int Diamond_StoreMax = 600;
                         {
                             FB.API("/me/friends", Facebook.HttpMethod.GET, OnFBSDKFriends);
                         }
+                        else
+                        {
+                            sortFBTeams();
+                        }
                     }
                 }
             }

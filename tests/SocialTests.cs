@@ -110,6 +110,11 @@ public class SocialTests : IDisposable
         Game.Press("UI2D/UIRank/State/1");
         Assert.Equal(new[] { "No.1 " + nameB, "No.2 " + nameA }, rows().Select(t => label(t, "Player").text));
         Assert.Equal(new[] { "902", "901" }, rows().Select(t => label(t, "Record").text));
+        // After the teams' kind, the friends' kind shows the known friends again.
+        Game.Press("UI2D/UIRank/Kind/2");
+        Game.Until(() => !UIWaitingHttp.Visible);
+        Game.Press("UI2D/UIRank/Kind/3");
+        Assert.Equal(new[] { "No.1 " + nameB, "No.2 " + nameA }, rows().Select(t => label(t, "Player").text));
 
         Game.Press("UI2D/UIRank/OpenStore");
         Assert.True(Scene.Lookup("UI2D/UIStore").activeInHierarchy);
@@ -125,6 +130,9 @@ public class SocialTests : IDisposable
         Game.Press("UI2D/UIStore/Close");
         Assert.False(Scene.Lookup("UI2D/UIStore").activeInHierarchy);
         Assert.True(Scene.Lookup("PlayerModels").activeInHierarchy);
+        Game.Press("UI2D/UIRank/Close");
+        Assert.False(Scene.Lookup("UI2D/UIRank").activeInHierarchy);
+        Assert.True(UIMain.Visible);
     }
 
     [Fact]
