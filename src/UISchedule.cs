@@ -598,9 +598,7 @@ public class UISchedule : UIBase
 						GameObject bets = (GameObject)GameObject.Instantiate(objBet,Vector3.zero,Quaternion.identity);
 						bets.name = i.ToString();
 						kind = TextConst.S(173);
-						// Kinds above 2 get text 174, and kinds 0-2 get text 173. This split
-						// differs from the 0-1 versus 2-4 grouping used in OnBet.
-						if(TeamManager.Team.Bets[i].Kind > 2)
+						if(TeamManager.Team.Bets[i].Kind > 1)
 						{
 							kind = TextConst.S(174);
 						}

@@ -93,12 +93,13 @@ public class BetsTests
             Assert.Equal("200", Game.Label("UIMain/TopLeft/Diamond/Label"));
             Assert.Equal(TextConst.S(138), Hint());
             Assert.Equal(new TBet { Index = 17, Kind = 0, Diamond = 100 }, TeamManager.Team.Bets[0]);
-            Game.Press(Event + "Game0/Event0/1");
+            Game.Press(Event + "PageButton/Page2");
+            Game.Press(Event + "Game0/Event1/2");
             ConfirmBet();
             Game.Until(() => TeamManager.Team.Bets.Length == 2);
-            Assert.Equal(100, TeamManager.Team.Diamond);
+            Assert.Equal(150, TeamManager.Team.Diamond);
 
-            // Australia 1:1 Netherlands: Australia given 2.5 wins, Netherlands does not.
+            // Australia 1:1 Netherlands: Australia given 2.5 wins, 0-1 goals does not.
             foreach (TScheduleData[] schedule in new[] { GameServer.Server.Schedule, TeamManager.ScheduleData })
             {
                 schedule[17].Finished = 1;
@@ -107,11 +108,13 @@ public class BetsTests
             }
             Game.Press("UISchedule/Window/Prve");
             Game.Press("UISchedule/Window/PageButton/4");
+            Assert.Equal("1." + TextConst.S(173), Game.Label("UISchedule/Window/Page4/View/Anchor/Offset/0/Label0"));
+            Assert.Equal("2." + TextConst.S(174), Game.Label("UISchedule/Window/Page4/View/Anchor/Offset/1/Label0"));
             Assert.Equal(TextConst.S(188), Game.Label("UISchedule/Window/Page4/View/Anchor/Offset/0/Label5"));
             Assert.Equal(TextConst.S(187), Game.Label("UISchedule/Window/Page4/View/Anchor/Offset/1/Label5"));
             Game.Press("UISchedule/Window/PageButton/Award");
-            Game.Until(() => TeamManager.Team.Diamond > 100);
-            Assert.Equal(100 + 193, TeamManager.Team.Diamond);
+            Game.Until(() => TeamManager.Team.Diamond > 150);
+            Assert.Equal(150 + 193, TeamManager.Team.Diamond);
             Assert.Equal(string.Format(TextConst.S(190), 193), Hint());
             Assert.True(TeamManager.Team.Bets[0].Get);
             Assert.False(TeamManager.Team.Bets[1].Get);
