@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Message box with a title and a text; OK closes it.
+/// Message box with a title and a text; it takes the waiting overlay's place, and OK closes it.
 /// </summary>
 public class UIMessage : UIBase
 {
@@ -43,6 +43,7 @@ public class UIMessage : UIBase
 
     public void ShowMessage(string title, string message)
     {
+        UIWaitingHttp.UIShow(false);
         Show(true);
         labelTitle.text = title ?? string.Empty;
         labelMessage.text = message;

@@ -111,6 +111,7 @@ public class MallTests
         buy(5);
         Game.Until(() => Game.Shown("UIMessage"));
         Assert.Equal("Not enough diamonds.", Game.Label("UIMessage/Window/Message"));
+        Assert.False(UIWaitingHttp.Visible);
         Assert.Equal(money, Game.Account.Team.Money);
         Assert.Equal(price - 1, Game.Account.Team.Diamond);
         Assert.Equal(money, TeamManager.Team.Money);
