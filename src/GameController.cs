@@ -120,7 +120,7 @@ public class GameController : MonoBehaviour
 		IsPause = false;
 		BallOwner = null;
 		if (field)
-			Destroy(field);
+			DestroyImmediate(field);
 	}
 
 	public void clickPlayer(int team, int index)
