@@ -1,6 +1,7 @@
 // Stand-in of the game's server and of its data host (a game's server is not rebuilt here): it listens on
-// 127.0.0.1, routes by path whatever the host name, keeps each device's team in memory, applies each
-// request's effect to it and answers in the JSON shape the client parses; refusals are "{err: ...}".
+// 127.0.0.1, routes by path whatever the host name, keeps each device's team in memory (run as a program,
+// also in the file GAME_SERVER_DATA names), applies each request's effect to it and answers in the JSON
+// shape the client parses; refusals are "{err: ...}".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,6 +39,8 @@ namespace GameServer
         public static readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
         private static readonly Dictionary<string, Account> sessions = new Dictionary<string, Account>();
         private static readonly Random random = new Random();
+        // The file that keeps the accounts between runs, written after each request; none in the tests.
+        private static string dataFile;
 
         /// <summary>How long /polling holds a request before it answers.</summary>
         public static TimeSpan PollTime = TimeSpan.FromSeconds(3);
@@ -52,19 +55,27 @@ namespace GameServer
         public static void Main(string[] args)
         {
             string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
-            WebApplication app = Start(string.IsNullOrEmpty(port) ? 5080 : int.Parse(port));
+            dataFile = Environment.GetEnvironmentVariable("GAME_SERVER_DATA");
+            if (File.Exists(dataFile))
+                JsonConvert.PopulateObject(File.ReadAllText(dataFile), Accounts);
+            WebApplication app = Start(string.IsNullOrEmpty(port) ? 5080 : int.Parse(port), true);
             Console.WriteLine("Game server stand-in listening on " + app.Urls.First());
             app.WaitForShutdown();
         }
 
-        /// <summary>Loads the game data and starts listening on 127.0.0.1 at port (0 picks a free one).</summary>
-        public static WebApplication Start(int port)
+        /// <summary>
+        /// Loads the game data and starts listening on 127.0.0.1 at port (0 picks a free one); with log, each
+        /// request's method and path are written to the console.
+        /// </summary>
+        public static WebApplication Start(int port, bool log = false)
         {
             loadTables();
             WebApplicationBuilder builder = WebApplication.CreateBuilder();
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls("http://127.0.0.1:" + port);
             WebApplication app = builder.Build();
+            if (log)
+                app.Use((ctx, next) => { Console.WriteLine(ctx.Request.Method + " " + ctx.Request.Path); return next(ctx); });
             map(app);
             app.StartAsync().Wait();
             return app;
@@ -129,6 +140,8 @@ namespace GameServer
                 {
                     answer = "{err: " + refusal.Message + "}";
                 }
+                if (dataFile != null)
+                    File.WriteAllText(dataFile, JsonConvert.SerializeObject(Accounts));
             }
             await ctx.Response.WriteAsync(answer);
         }
