@@ -189,7 +189,8 @@ namespace GameServer
                 Accounts[identifier].Attacks.Enqueue(attack);
         }
 
-        // devicelogin and checksession: the device's team (a new one at Lv 0 for a new Identifier) with a new session.
+        // devicelogin and checksession: the device's team (a new one at Lv 0 for a new Identifier) with a new
+        // session; the first login of a UTC day sets the day's power buys back to 0.
         private static object deviceLogin(HttpContext ctx, Account ignored, IFormCollection form)
         {
             string identifier = form["Identifier"].LastOrDefault();
@@ -205,6 +206,8 @@ namespace GameServer
             }
             sessions.Remove(account.Team.sessionID ?? string.Empty);
             account.Team.sessionID = Guid.NewGuid().ToString("N");
+            if (account.Team.LoginTime.Date < DateTime.UtcNow.Date)
+                account.Team.PowerBuyCount = 0;
             account.Team.LoginTime = DateTime.UtcNow;
             sessions[account.Team.sessionID] = account;
             ctx.Response.Cookies.Append(SessionCookie, account.Team.sessionID);
