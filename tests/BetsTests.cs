@@ -98,7 +98,8 @@ public class BetsTests
             Game.Until(() => TeamManager.Team.Bets.Length == 2);
             Assert.Equal(100, TeamManager.Team.Diamond);
 
-            // Australia 1:1 Netherlands: Australia given 2.5 wins, Netherlands does not.
+            // Australia 1:1 Netherlands, finished at 18:00: Australia given 2.5 wins, Netherlands does not.
+            Game.Clock(6, 18, 18);
             foreach (TScheduleData[] schedule in new[] { GameServer.Server.Schedule, TeamManager.ScheduleData })
             {
                 schedule[17].Finished = 1;
@@ -126,6 +127,7 @@ public class BetsTests
         {
             GameServer.Server.Schedule[17] = server;
             TeamManager.ScheduleData[17] = client;
+            Game.Clock(6, 18, 12);
         }
     }
 
@@ -185,6 +187,36 @@ public class BetsTests
         finally
         {
             TeamManager.ScheduleData = schedule;
+        }
+    }
+
+    [Fact]
+    public void AGameTakesBetsUntilTwoHoursAfterItsKickoffAndPaysFromThen()
+    {
+        OpenSchedule("clock");
+        try
+        {
+            // Spain 0:2 Chile kicks off at 19:00: at 20:00 a bet on Chile (given 1.5) is taken but not paid.
+            Game.Clock(6, 18, 20);
+            Game.Press("UISchedule/Window/Page1/Week/17");
+            Game.Press(Event + "Game1/Event0/11");
+            ConfirmBet();
+            Game.Until(() => TeamManager.Team.Bets.Length == 1);
+            UISchedule.Get.OnScheduleAward();
+            Game.Until(() => !UIWaitingHttp.Visible);
+            Assert.Equal(250, TeamManager.Team.Diamond);
+
+            Game.Clock(6, 18, 21);
+            ConfirmBet();
+            Game.Until(() => Game.Shown("UIMessage/Window/Message"));
+            Assert.Equal("This game is over.", Game.Label("UIMessage/Window/Message"));
+            UISchedule.Get.OnScheduleAward();
+            Game.Until(() => TeamManager.Team.Diamond > 250);
+            Assert.Equal(250 + 95, TeamManager.Team.Diamond);
+        }
+        finally
+        {
+            Game.Clock(6, 18, 12);
         }
     }
 }

@@ -17,6 +17,13 @@ public static class Game
         var server = GameServer.Server.Start(0);
         HttpClient.DefaultProxy = new WebProxy(server.Urls.First());
         GameServer.Server.PollTime = TimeSpan.FromMilliseconds(300);
+        Clock(6, 18, 12);
+    }
+
+    /// <summary>Sets the server's clock to that hour of 2014 (UTC); the tests start on 18 June at 12:00, when games 0-16 are finished.</summary>
+    public static void Clock(int month, int day, int hour)
+    {
+        GameServer.Server.Clock = () => new DateTime(2014, month, day, hour, 0, 0, DateTimeKind.Utc);
     }
 
     /// <summary>Starts the game on a new scene for the device, and runs it until the loading bar closes.</summary>

@@ -13,15 +13,25 @@ namespace GameServer
         /// <summary>The data host's schedule.json: the games that bets are placed on and paid by.</summary>
         public static TScheduleData[] Schedule;
 
+        /// <summary>The server's clock (UTC) that finishes the schedule's games; the tests set it.</summary>
+        public static Func<DateTime> Clock = () => DateTime.UtcNow;
+
         private static void mapBets(WebApplication app)
         {
             Schedule = JsonConvert.DeserializeObject<TScheduleData[]>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "gamedata", "schedule.json")));
+            app.MapGet("/gamedata/schedule.json", () => Results.Text(JsonConvert.SerializeObject(schedule()), "application/json"));
             app.MapPost("/bet", ctx => handle(ctx, true, bet));
             app.MapPost("/betaward", ctx => handle(ctx, true, betAward));
         }
 
-        // bet: a stake of 50 to 8000 diamonds on a game of the schedule, kinds 0-1 the handicap's sides,
-        // 2-4 the total goals; the stake is taken at once.
+        // The schedule on the clock: a game is Finished once two hours have passed since its kickoff (UTC, 2014).
+        private static TScheduleData[] schedule()
+        {
+            return Schedule.Select(game => { game.Finished = Clock() >= new DateTime(2014, game.Month, game.Date, game.Hour, 0, 0, DateTimeKind.Utc).AddHours(2) ? 1 : 0; return game; }).ToArray();
+        }
+
+        // bet: a stake of 50 to 8000 diamonds on a game of the schedule not yet finished, kinds 0-1 the
+        // handicap's sides, 2-4 the total goals; the stake is taken at once.
         private static object bet(HttpContext ctx, Account account, IFormCollection form)
         {
             TTeam team = created(account).Team;
@@ -30,6 +40,8 @@ namespace GameServer
             int diamond = number(form, "Diamond");
             if (index < 0 || index >= Schedule.Length || kind < 0 || kind > 4)
                 throw new Refusal("This bet does not exist.");
+            if (schedule()[index].Finished == 1)
+                throw new Refusal("This game is over.");
             if (diamond < 50 || diamond > 8000)
                 throw new Refusal("A bet is 50 to 8000 diamonds.");
             if (diamond > team.Diamond)
@@ -43,9 +55,10 @@ namespace GameServer
         private static object betAward(HttpContext ctx, Account account, IFormCollection form)
         {
             TTeam team = created(account).Team;
+            TScheduleData[] games = schedule();
             for (int i = 0; i < team.Bets.Length; i++)
             {
-                TScheduleData game = Schedule[team.Bets[i].Index];
+                TScheduleData game = games[team.Bets[i].Index];
                 if (team.Bets[i].Get || !won(game, team.Bets[i].Kind))
                     continue;
                 float[] odds = { game.Rate0, game.Rate1, game.Sum0, game.Sum1, game.Sum2 };
