@@ -254,6 +254,32 @@ public class SeasonTests
         Assert.Equal(0, TeamManager.Team.FightCount);
     }
 
+    [Fact]
+    public void AWonPieceOfEquipmentTakesACellOfItsOwnAndIsEquippedAlone()
+    {
+        newTeam("won-gear");
+        // Stage 0's items made all its first one, a Basic Shirt (kind 1, the card's slot 0).
+        TStageLv stage = GameServer.Server.StageLvs[0];
+        GameServer.Server.StageLvs[0].ItemID2 = GameServer.Server.StageLvs[0].ItemID3 = stage.ItemID1;
+        try
+        {
+            finish(startMatch(), "Goal1");
+            Game.Until(() => TeamManager.Team.Items.Count(i => i.ID == stage.ItemID1) == 2);
+        }
+        finally
+        {
+            GameServer.Server.StageLvs[0] = stage;
+        }
+        Game.Press("UIGame/UIGameResult/Exit");
+        Game.Press("UIMain/Bottom/0");
+        Game.Press("UIPlayer/Window/Item/0");
+        Game.Press("UIEquipment/Center/View/Anchor/Offset/0/0");
+        Game.Until(() => !UIEquipment.Visible && !UIWaitingHttp.Visible);
+
+        Assert.Contains(stage.ItemID1, Game.Account.Team.Players[0].Equipments);
+        Assert.Single(Game.Account.Team.Items, i => i.ID == stage.ItemID1 && i.Num == 1);
+    }
+
     private static TGameTeam entry(int no, int score1 = 0, int score2 = 0)
     {
         return new TGameTeam { No = no, Games = new[] { new TGame { No2 = no + 1, Score1 = score1, Score2 = score2 } } };

@@ -124,6 +124,7 @@ namespace GameServer
         // with the round's other game, and a won third group game draws the cup of 16 (8 games, the team's
         // first); in the cup each win adds the next round. A win earns the stage's money, experience, the
         // opponent's jersey, one of the stage's items and diamonds; a draw or a loss a fifth of the money.
+        // A won piece of equipment takes a cell of its own; other items add to the Num of a cell of their ID.
         private static object pveEnd(HttpContext ctx, Account account, IFormCollection form)
         {
             TTeam team = created(account).Team;
@@ -164,7 +165,8 @@ namespace GameServer
                 result.ItemIDs = new[] { country + 1, found[random.Next(found.Length)] };
                 foreach (int id in result.ItemIDs)
                 {
-                    int index = account.Team.Items.ToList().FindIndex(i => i.ID == id);
+                    int kind = Items.First(i => i.ID == id).Kind;
+                    int index = kind >= 1 && kind <= 5 ? -1 : account.Team.Items.ToList().FindIndex(i => i.ID == id);
                     if (index >= 0)
                         account.Team.Items[index].Num++;
                     else
