@@ -90,8 +90,8 @@ public class PlayerTests
         Game.Press(List + "3/3");
         Game.Until(() => !UIEquipment.Visible && !UIWaitingHttp.Visible);
 
-        Assert.Equal(new[] { 301, 302, 303, 305, 309 }, TeamManager.Team.Items.Select(i => i.ID));
-        Assert.Equal(new[] { 301, 302, 303, 305, 309 }, Game.Account.Team.Items.Select(i => i.ID));
+        Assert.Equal(new[] { 301, 302, 303, 305, 405, 309 }, TeamManager.Team.Items.Select(i => i.ID));
+        Assert.Equal(new[] { 301, 302, 303, 305, 405, 309 }, Game.Account.Team.Items.Select(i => i.ID));
         Assert.Equal(new[] { 0, 0, 0, 304, 0 }, TeamManager.Team.Players[2].Equipments);
         Assert.Equal(new[] { 0, 0, 0, 304, 0 }, Game.Account.Team.Players[2].Equipments);
         Assert.True(UIPlayer.Visible);
@@ -112,7 +112,7 @@ public class PlayerTests
 
         Assert.False(UIWaitingHttp.Visible);
         Assert.True(UIEquipment.Visible);
-        Assert.Equal(5, Game.Account.Team.Items.Length);
+        Assert.Equal(6, Game.Account.Team.Items.Length);
         Assert.Equal(0, Game.Account.Team.Players[0].Equipments[0]);
     }
 

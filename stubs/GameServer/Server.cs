@@ -296,7 +296,7 @@ namespace GameServer
         }
 
         // createrole: the chosen country's five players as starters, a season in its World Cup group,
-        // starting money, power and diamonds, and one item of each equipment kind.
+        // starting money, power and diamonds, one item of each equipment kind and a player pack.
         private static object createRole(HttpContext ctx, Account account, IFormCollection form)
         {
             int no = countryNumber(form, "No");
@@ -318,6 +318,7 @@ namespace GameServer
             account.Team.PVECup = new TGameTeam[0];
             account.Team.Items = Enumerable.Range(1, 5)
                 .Select(kind => Items.Where(i => i.Kind == kind).OrderBy(i => i.Lv).FirstOrDefault())
+                .Append(Items.First(i => i.UseTarget == 1 && i.Effect == 8))
                 .Where(i => i.ID > 0).Select(i => new TItem { ID = i.ID, Num = 1 }).ToArray();
             return account.Team;
         }
