@@ -77,7 +77,7 @@ public class BetsTests
     public void ABetTakesTheStakeAndAWonBetIsPaidOnce()
     {
         OpenSchedule("bet");
-        TScheduleData server = GameServer.Server.Schedule[17], client = TeamManager.ScheduleData[17];
+        TScheduleData client = TeamManager.ScheduleData[17];
         try
         {
             Game.Press("UISchedule/Window/Page1/Week/17");
@@ -99,13 +99,9 @@ public class BetsTests
             Game.Until(() => TeamManager.Team.Bets.Length == 2);
             Assert.Equal(150, TeamManager.Team.Diamond);
 
-            // Australia 1:1 Netherlands: Australia given 2.5 wins, 0-1 goals does not.
-            foreach (TScheduleData[] schedule in new[] { GameServer.Server.Schedule, TeamManager.ScheduleData })
-            {
-                schedule[17].Finished = 1;
-                schedule[17].Result0 = 1;
-                schedule[17].Result1 = 1;
-            }
+            // Australia 2:3 Netherlands, finished at 18:00: Australia given 2.5 wins, 0-1 goals does not.
+            Game.Clock(6, 18, 18);
+            TeamManager.ScheduleData[17].Finished = 1;
             Game.Press("UISchedule/Window/Prve");
             Game.Press("UISchedule/Window/PageButton/4");
             Assert.Equal("1." + TextConst.S(173), Game.Label("UISchedule/Window/Page4/View/Anchor/Offset/0/Label0"));
@@ -127,8 +123,8 @@ public class BetsTests
         }
         finally
         {
-            GameServer.Server.Schedule[17] = server;
             TeamManager.ScheduleData[17] = client;
+            Game.Clock(6, 18, 12);
         }
     }
 
@@ -188,6 +184,36 @@ public class BetsTests
         finally
         {
             TeamManager.ScheduleData = schedule;
+        }
+    }
+
+    [Fact]
+    public void AGameTakesBetsUntilTwoHoursAfterItsKickoffAndPaysFromThen()
+    {
+        OpenSchedule("clock");
+        try
+        {
+            // Spain 0:2 Chile kicks off at 19:00: at 20:00 a bet on Chile (given 1.5) is taken but not paid.
+            Game.Clock(6, 18, 20);
+            Game.Press("UISchedule/Window/Page1/Week/17");
+            Game.Press(Event + "Game1/Event0/11");
+            ConfirmBet();
+            Game.Until(() => TeamManager.Team.Bets.Length == 1);
+            UISchedule.Get.OnScheduleAward();
+            Game.Until(() => !UIWaitingHttp.Visible);
+            Assert.Equal(250, TeamManager.Team.Diamond);
+
+            Game.Clock(6, 18, 21);
+            ConfirmBet();
+            Game.Until(() => Game.Shown("UIMessage/Window/Message"));
+            Assert.Equal("This game is over.", Game.Label("UIMessage/Window/Message"));
+            UISchedule.Get.OnScheduleAward();
+            Game.Until(() => TeamManager.Team.Diamond > 250);
+            Assert.Equal(250 + 95, TeamManager.Team.Diamond);
+        }
+        finally
+        {
+            Game.Clock(6, 18, 12);
         }
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in of the game's server and of its data host (a game's server is not rebuilt here): it listens on
-// 127.0.0.1, routes by path whatever the host name, keeps each device's team in memory, applies each
-// request's effect to it and answers in the JSON shape the client parses; refusals are "{err: ...}".
+// 127.0.0.1, routes by path whatever the host name, keeps each device's team in memory (run as a program,
+// also in the file GAME_SERVER_DATA names), applies each request's effect to it and answers in the JSON
+// shape the client parses; refusals are "{err: ...}".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -38,6 +39,8 @@ namespace GameServer
         public static readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
         private static readonly Dictionary<string, Account> sessions = new Dictionary<string, Account>();
         private static readonly Random random = new Random();
+        // The file that keeps the accounts between runs, written after each request; none in the tests.
+        private static string dataFile;
 
         /// <summary>How long /polling holds a request before it answers.</summary>
         public static TimeSpan PollTime = TimeSpan.FromSeconds(3);
@@ -52,19 +55,27 @@ namespace GameServer
         public static void Main(string[] args)
         {
             string port = Environment.GetEnvironmentVariable("GAME_SERVER_PORT");
-            WebApplication app = Start(string.IsNullOrEmpty(port) ? 5080 : int.Parse(port));
+            dataFile = Environment.GetEnvironmentVariable("GAME_SERVER_DATA");
+            if (File.Exists(dataFile))
+                JsonConvert.PopulateObject(File.ReadAllText(dataFile), Accounts);
+            WebApplication app = Start(string.IsNullOrEmpty(port) ? 5080 : int.Parse(port), true);
             Console.WriteLine("Game server stand-in listening on " + app.Urls.First());
             app.WaitForShutdown();
         }
 
-        /// <summary>Loads the game data and starts listening on 127.0.0.1 at port (0 picks a free one).</summary>
-        public static WebApplication Start(int port)
+        /// <summary>
+        /// Loads the game data and starts listening on 127.0.0.1 at port (0 picks a free one); with log, each
+        /// request's method and path are written to the console.
+        /// </summary>
+        public static WebApplication Start(int port, bool log = false)
         {
             loadTables();
             WebApplicationBuilder builder = WebApplication.CreateBuilder();
             builder.Logging.ClearProviders();
             builder.WebHost.UseUrls("http://127.0.0.1:" + port);
             WebApplication app = builder.Build();
+            if (log)
+                app.Use((ctx, next) => { Console.WriteLine(ctx.Request.Method + " " + ctx.Request.Path); return next(ctx); });
             map(app);
             app.StartAsync().Wait();
             return app;
@@ -129,6 +140,8 @@ namespace GameServer
                 {
                     answer = "{err: " + refusal.Message + "}";
                 }
+                if (dataFile != null)
+                    File.WriteAllText(dataFile, JsonConvert.SerializeObject(Accounts));
             }
             await ctx.Response.WriteAsync(answer);
         }
@@ -176,7 +189,8 @@ namespace GameServer
                 Accounts[identifier].Attacks.Enqueue(attack);
         }
 
-        // devicelogin and checksession: the device's team (a new one at Lv 0 for a new Identifier) with a new session.
+        // devicelogin and checksession: the device's team (a new one at Lv 0 for a new Identifier) with a new
+        // session; the first login of a UTC day sets the day's power buys back to 0.
         private static object deviceLogin(HttpContext ctx, Account ignored, IFormCollection form)
         {
             string identifier = form["Identifier"].LastOrDefault();
@@ -192,6 +206,8 @@ namespace GameServer
             }
             sessions.Remove(account.Team.sessionID ?? string.Empty);
             account.Team.sessionID = Guid.NewGuid().ToString("N");
+            if (account.Team.LoginTime.Date < DateTime.UtcNow.Date)
+                account.Team.PowerBuyCount = 0;
             account.Team.LoginTime = DateTime.UtcNow;
             sessions[account.Team.sessionID] = account;
             ctx.Response.Cookies.Append(SessionCookie, account.Team.sessionID);
@@ -280,7 +296,7 @@ namespace GameServer
         }
 
         // createrole: the chosen country's five players as starters, a season in its World Cup group,
-        // starting money, power and diamonds, and one item of each equipment kind.
+        // starting money, power and diamonds, one item of each equipment kind and a player pack.
         private static object createRole(HttpContext ctx, Account account, IFormCollection form)
         {
             int no = countryNumber(form, "No");
@@ -302,6 +318,7 @@ namespace GameServer
             account.Team.PVECup = new TGameTeam[0];
             account.Team.Items = Enumerable.Range(1, 5)
                 .Select(kind => Items.Where(i => i.Kind == kind).OrderBy(i => i.Lv).FirstOrDefault())
+                .Append(Items.First(i => i.UseTarget == 1 && i.Effect == 8))
                 .Where(i => i.ID > 0).Select(i => new TItem { ID = i.ID, Num = 1 }).ToArray();
             return account.Team;
         }
