@@ -19,15 +19,16 @@ namespace GameServer
         private static void mapBets(WebApplication app)
         {
             Schedule = JsonConvert.DeserializeObject<TScheduleData[]>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "gamedata", "schedule.json")));
-            app.MapGet("/gamedata/schedule.json", () => Results.Text(JsonConvert.SerializeObject(schedule()), "application/json"));
+            app.MapGet("/gamedata/schedule.json", () => Results.Text(JsonConvert.SerializeObject(
+                Schedule.Select(game => { game.Finished = finished(game) ? 1 : 0; return game; })), "application/json"));
             app.MapPost("/bet", ctx => handle(ctx, true, bet));
             app.MapPost("/betaward", ctx => handle(ctx, true, betAward));
         }
 
-        // The schedule on the clock: a game is Finished once two hours have passed since its kickoff (UTC, 2014).
-        private static TScheduleData[] schedule()
+        // A game is Finished once two hours have passed since its kickoff (UTC, 2014) on the server's clock.
+        private static bool finished(TScheduleData game)
         {
-            return Schedule.Select(game => { game.Finished = Clock() >= new DateTime(2014, game.Month, game.Date, game.Hour, 0, 0, DateTimeKind.Utc).AddHours(2) ? 1 : 0; return game; }).ToArray();
+            return Clock() >= new DateTime(2014, game.Month, game.Date, game.Hour, 0, 0, DateTimeKind.Utc).AddHours(2);
         }
 
         // bet: a stake of 50 to 8000 diamonds on a game of the schedule not yet finished, kinds 0-1 the
@@ -40,7 +41,7 @@ namespace GameServer
             int diamond = number(form, "Diamond");
             if (index < 0 || index >= Schedule.Length || kind < 0 || kind > 4)
                 throw new Refusal("This bet does not exist.");
-            if (schedule()[index].Finished == 1)
+            if (finished(Schedule[index]))
                 throw new Refusal("This game is over.");
             if (diamond < 50 || diamond > 8000)
                 throw new Refusal("A bet is 50 to 8000 diamonds.");
@@ -55,10 +56,9 @@ namespace GameServer
         private static object betAward(HttpContext ctx, Account account, IFormCollection form)
         {
             TTeam team = created(account).Team;
-            TScheduleData[] games = schedule();
             for (int i = 0; i < team.Bets.Length; i++)
             {
-                TScheduleData game = games[team.Bets[i].Index];
+                TScheduleData game = Schedule[team.Bets[i].Index];
                 if (team.Bets[i].Get || !won(game, team.Bets[i].Kind))
                     continue;
                 float[] odds = { game.Rate0, game.Rate1, game.Sum0, game.Sum1, game.Sum2 };
@@ -73,7 +73,7 @@ namespace GameServer
         private static bool won(TScheduleData game, int kind)
         {
             float goals = game.Result0 + game.Result1;
-            if (game.Finished != 1)
+            if (!finished(game))
                 return false;
             switch (kind)
             {
