@@ -30,6 +30,12 @@ public static class Game
     public static UIController Start(string device)
     {
         Environment.SetEnvironmentVariable("DEVICE_ID", device + Guid.NewGuid().ToString("N"));
+        return Restart();
+    }
+
+    /// <summary>Starts the game again on a new scene for the same device, and runs it until the loading bar closes.</summary>
+    public static UIController Restart()
+    {
         Player.Reset();
         TeamManager.Team = default(TTeam);
         TextureManager.ItemAltas.Clear();

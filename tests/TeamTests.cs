@@ -224,13 +224,12 @@ public class TeamTests
     public void TheFirstLoginOfADaySetsThePowerBuysBackToZero()
     {
         Game.NewTeam("new-day");
-        Action login = () => { TeamManager.Team = new TTeam(0); Player.Reset(); TextureManager.ItemAltas.Clear(); Scene.Build(); Game.Until(() => UIMain.Visible && TeamManager.Team.Lv > 0); };
         OnServer(a => a.Team.PowerBuyCount = 10);
-        login();
+        Game.Restart();
         Assert.Equal(10, TeamManager.Team.PowerBuyCount);
 
         OnServer(a => a.Team.LoginTime = a.Team.LoginTime.AddDays(-1));
-        login();
+        Game.Restart();
         Assert.Equal(0, TeamManager.Team.PowerBuyCount);
     }
 }
