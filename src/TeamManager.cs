@@ -167,7 +167,7 @@ public static class TeamManager
 			}
 			if (player_data.Shoe == 0)
 				player_data.Shoe = 1;
-			text_name = "Textures/Players/Foot/foot_" + player_data.Body.ToString();
+			text_name = "Textures/Players/Foot/foot_" + player_data.Shoe.ToString();
 			mesh = player.transform.Find("shoe");
 			if (mesh && mesh.gameObject.GetComponent<Renderer>().material && mesh.gameObject.GetComponent<Renderer>().material.mainTexture.name!=text_name)
 			{
@@ -382,6 +382,7 @@ public static class TeamManager
 						{
 							float multi=GetStarGrow(star);
 							player.Attr.Shoot *= multi;
+							player.Attr.Speed *= multi;
 							player.Attr.Steal *= multi;
 							player.Attr.Power *= multi;
 							player.Attr.Reaction *= multi;

@@ -71,7 +71,7 @@ public class StartTests
 
         int row = 1 * 4 + great.GrowKind - 1;
         float shoot = (TeamManager.BaseAttributeData[row].Shoot + great.Shoot + 3 * TeamManager.UpgradeData[row].Shoot) * 2f;
-        float speed = TeamManager.BaseAttributeData[row].Speed + great.Speed + 3 * TeamManager.UpgradeData[row].Speed;
+        float speed = (TeamManager.BaseAttributeData[row].Speed + great.Speed + 3 * TeamManager.UpgradeData[row].Speed) * 2f;
         Assert.Equal(shoot + shoes.Value + (shoes.Effect2 == 11 || shoes.Effect2 == 17 ? shoes.Value2 : 0), player.Attr.Shoot, 3);
         Assert.Equal(speed + (shoes.Effect2 == 12 || shoes.Effect2 == 17 ? shoes.Value2 : 0), player.Attr.Speed, 3);
     }
