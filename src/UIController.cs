@@ -954,6 +954,10 @@ private const int Diamond_StoreMax = 600;
                                 TRankPlayer rankPlayer = new TRankPlayer();
                                 rankPlayer.TeamIndex = i;
                                 rankPlayer.PlayerIndex = j;
+                                // State 1 (score) ranks goals, 4 steals and 5 assists; 2 and 3 take the
+                                // record's other two counts, shots and falls.
+                                TGameRecord record = list[i].Players[j].PVPRecord;
+                                rankPlayer.Value = new float[] { record.ShootIn, record.Shoot, record.Fall, record.Steal, record.Assists }[rankState - 1];
                                 rankPlayers.Add(rankPlayer);
                             }
                         }
@@ -1218,7 +1222,6 @@ private const int Diamond_StoreMax = 600;
         UIRankGrid.SetActive(false);
         if (kind == (int)TRankKind.FB_RANK)
         {
-            rankKind = kind;
             if (string.IsNullOrEmpty(TeamManager.Team.FBid))
             {
                 UISocial.SetActive(true);
@@ -1240,10 +1243,6 @@ private const int Diamond_StoreMax = 600;
                         if (string.IsNullOrEmpty(mTextJsonMeFriends))
                         {
                             FB.API("/me/friends", Facebook.HttpMethod.GET, OnFBSDKFriends);
-                        }
-                        else
-                        {
-                            sortFBTeams();
                         }
                     }
                 }

@@ -110,10 +110,13 @@ public class SocialTests : IDisposable
         Game.Press("UI2D/UIRank/State/1");
         Assert.Equal(new[] { "No.1 " + nameB, "No.2 " + nameA }, rows().Select(t => label(t, "Player").text));
         Assert.Equal(new[] { "902", "901" }, rows().Select(t => label(t, "Record").text));
-        // After the teams' kind, the friends' kind shows the known friends again.
+        // After the teams' kind, the friends' kind asks for the friends' teams again.
         Game.Press("UI2D/UIRank/Kind/2");
         Game.Until(() => !UIWaitingHttp.Visible);
+        lock (GameServer.Server.Accounts)
+            b.Team.Lv = 903;
         Game.Press("UI2D/UIRank/Kind/3");
+        Game.Until(() => rows().Count == 2 && label(rows()[0], "Record").text == "903");
         Assert.Equal(new[] { "No.1 " + nameB, "No.2 " + nameA }, rows().Select(t => label(t, "Player").text));
 
         Game.Press("UI2D/UIRank/OpenStore");
@@ -139,7 +142,7 @@ public class SocialTests : IDisposable
     public void TeamRanksSortByEachStateAndThePlayersKindHasAFifthState()
     {
         string name = unique("S");
-        hub(unique("fb"), string.Empty, name, 911, 914, 913, 912);
+        GameServer.Account account = hub(unique("fb"), string.Empty, name, 911, 914, 913, 912);
         Game.Press("UIMain/TopRight/3");
         Game.Press("UI2D/UIRank/Kind/2");
         Assert.False(Scene.Lookup("UI2D/UIRank/State/5").activeInHierarchy);
@@ -152,13 +155,16 @@ public class SocialTests : IDisposable
             Assert.Equal(Color.yellow, Scene.Lookup("UI2D/UIRank/State/" + state).GetComponent<UIButton>().defaultColor);
         }
 
-        // The players' kind shows a fifth state; back on teams that state falls back to Lv.
+        // The players' kind shows a fifth state (assists) and ranks the players by it; back on teams that
+        // state falls back to Lv.
+        lock (GameServer.Server.Accounts)
+            account.Team.Players[1].PVPRecord.Assists = 7;
         Game.Press("UI2D/UIRank/Kind/1");
         Assert.True(Scene.Lookup("UI2D/UIRank/State/5").activeInHierarchy);
         for (int i = 0; i < 5; i++)
             Assert.Equal(TextConst.S(50 + i), Game.Label("UI2D/UIRank/State/" + (i + 1) + "/Label"));
         Game.Press("UI2D/UIRank/State/5");
-        Game.Until(() => !UIWaitingHttp.Visible);
+        Game.Until(() => row(name + "." + TeamManager.PlayerName(account.Team.Players[1].ID)).Item2 == "7");
         Game.Press("UI2D/UIRank/Kind/2");
         Game.Until(() => row(name).Item2 == "911");
         Assert.Equal(Color.yellow, Scene.Lookup("UI2D/UIRank/State/1").GetComponent<UIButton>().defaultColor);
