@@ -290,9 +290,10 @@ public class UIMain : UIBase {
 	public void OnSelectPlayer() {
 		ClosePlayerInfo();
 		CloseMainUI();
-		int ind = int.Parse(UIButton.current.name);
+		int slot = int.Parse(UIButton.current.name);
+		int ind = TeamManager.Team.TeamStart[slot];
 		if (PlayerItems.ContainsKey(ind)) {
-			UIPlayerSelects[ind].SetActive(true);
+			UIPlayerSelects[slot].SetActive(true);
 			UIPlayer.UIShow(true);
 			UIPlayer.Get.SelectPlayer(ind);
 		}

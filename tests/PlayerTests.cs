@@ -63,14 +63,16 @@ public class PlayerTests
         // The bag holds a Lv 1 item of kinds 1 and 2, a Lv 10 item of kind 3 and none of kind 5.
         Assert.Equal(new[] { true, true, false, false }, new[] { 0, 1, 2, 4 }.Select(i => Game.Shown(Card + "Item/" + i + "/Add")));
 
-        // Another starter's press shows his card in its place.
+        // Another starter's press shows his card in its place: the slot's starter, not the player of its number.
+        TeamManager.Team.TeamStart[0] = 4;
+        TeamManager.Team.TeamStart[4] = 0;
         Game.Press("UIMain/Bottom/4");
         Game.Frames(0.1f);
         Assert.True(UIPlayer.Visible);
-        TPlayerAttribute fifth = TeamManager.Team.Players[4];
-        TeamManager.GetAttribute(ref fifth);
-        Assert.Equal(string.Format(TextConst.S(16), fifth.Attr.Shoot), Game.Label(Card + "PlayerData/Attr/0"));
-        Assert.Equal(string.Format(TextConst.S(19), fifth.Attr.Power), Game.Label(Card + "PlayerData/Attr/3"));
+        TPlayerAttribute first = TeamManager.Team.Players[0];
+        TeamManager.GetAttribute(ref first);
+        Assert.Equal(string.Format(TextConst.S(16), first.Attr.Shoot), Game.Label(Card + "PlayerData/Attr/0"));
+        Assert.Equal(string.Format(TextConst.S(19), first.Attr.Power), Game.Label(Card + "PlayerData/Attr/3"));
 
         Game.Press(Card + "Exit/Button");
         Game.Frames(0.1f);
