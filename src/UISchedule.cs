@@ -339,8 +339,8 @@ public class UISchedule : UIBase
 		// only the game rows stay unfilled.
 		if(buttonNo < TeamManager.ScheduleData.Length)
 		{
-			// betNo holds the tapped day's first schedule index. OnBet adds the row offset to it,
-			// so rows must map to consecutive schedule entries starting at betNo.
+			// betNo holds the tapped day's first schedule index; each row's own entry is kept in
+			// scheduleNo.
 			betNo = buttonNo;
 			labelGameDate.text = string.Format("{0}/{1}",TeamManager.ScheduleData[buttonNo].Month,TeamManager.ScheduleData[buttonNo].Date);
 			for(int i =0;i<UISchedule.MaxGames;i++)
@@ -494,9 +494,8 @@ public class UISchedule : UIBase
 			strTitle = TextConst.S(174);
 		}
 		betKind = kind;
-		// The schedule index is the day's first index plus the row number, not the scheduleNo
-		// entry recorded for that row.
-		betIndex = betNo+eventId;
+		// The schedule index is the scheduleNo entry recorded for that row.
+		betIndex = scheduleNo[eventId];
 		betDiamond = betDiamonds[betMode,eventId];
 		if(betKind>=0  && betKind < 5
 		   && betIndex>=0 && betIndex<TeamManager.ScheduleData.Length)

@@ -210,6 +210,15 @@ public class BetsTests
             UISchedule.Get.OnScheduleAward();
             Game.Until(() => TeamManager.Team.Diamond > 250);
             Assert.Equal(250 + 95, TeamManager.Team.Diamond);
+
+            // A row bets on its own game, also where an entry with no team lies between the day's rows.
+            TeamManager.ScheduleData[18].Team0 = 0;
+            Game.Press("UISchedule/Window/Prve");
+            Game.Press("UISchedule/Window/Page1/Week/17");
+            Game.Press(Event + "Game1/Event0/10");
+            ConfirmBet();
+            Game.Until(() => TeamManager.Team.Bets.Length == 2);
+            Assert.Equal(19, TeamManager.Team.Bets[1].Index);
         }
         finally
         {
