@@ -375,9 +375,9 @@ public class UITeamManage : UIBase
 			}
 		}
 
-		// Layout goes top-down from y = 200*(Country-1). With Country = 3, the own card sits at
-		// 400. Full countries follow at 200, 0 and so on, then partial ones, then empty ones.
-		index = TeamManager.Team.Country - 1;//[目前選擇球隊是第1個順位]
+		// Layout goes top-down from y = 0, where the own card sits. Full countries follow at
+		// -200, -400 and so on, then partial ones, then empty ones.
+		index = 0;//[目前選擇球隊是第1個順位]
 		countryindex = TeamManager.Team.Country;
 		if (countryindex >= 0 && countryindex < UICountryTeam.Length)
 		{

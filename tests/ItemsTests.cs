@@ -137,6 +137,7 @@ public class ItemsTests
 
         Game.Press(Window + "PageButton/1");
         Game.Until(() => Game.Shown(Cards + "0/0"));
+        Assert.Equal(0f, Scene.Lookup(Cards + "5").transform.localPosition.y);
         Assert.Equal(TextConst.S(51), Game.Label(Cards + "0/Players/3/Get"));
         Assert.Equal(string.Empty, Game.Label(Cards + "1/Players/3/Get"));
         Assert.False(Game.Shown(Cards + "5/5"));
