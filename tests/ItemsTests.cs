@@ -176,6 +176,10 @@ public class ItemsTests
         Game.Press(Window + "Page3/3");
         Assert.Equal(3, TeamManager.LanguageKind);
         Assert.Equal(TextConst.S(263) + TextConst.S(268), Game.Label("UIHint/Label"));
+        // In Japanese, text 84 asks to link Facebook and the store's bid rate (121) formats.
+        Game.Press(Window + "Page3/2");
+        Assert.Contains("Facebook", TextConst.S(84));
+        Assert.Equal("50の花ダイヤモンド片の入札の入札率8％", string.Format(TextConst.S(121), 50, 8));
         Game.Press(Window + "Page3/1");
         Assert.Equal(1, TeamManager.LanguageKind);
         Assert.Equal(TextConst.S(263) + TextConst.S(266), Game.Label("UIHint/Label"));
