@@ -1,4 +1,4 @@
-// Job 12: the mall from the hub's Money, Diamond and Store buttons: money bought with diamonds, and
+// The mall from the hub's Money, Diamond and Store buttons: money bought with diamonds, and
 // diamond packs through billing, which answers unpaid.
 using UnityEngine;
 using Xunit;
