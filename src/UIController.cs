@@ -7,7 +7,6 @@ public class UIController : MonoBehaviour
 {
 public const string FBAppID = "YOUR_FB_APP_ID";
 private const string FBScope = "email,publish_actions";
-private const int MaxAttrLv = 10;
 private const int Diamond_StoreMin = 50;
 private const int Diamond_StoreMax = 600;
 
@@ -546,9 +545,9 @@ private const int Diamond_StoreMax = 600;
 
     public void OnPower()
     {
-        if (TeamManager.Team.PowerBuyCount < MaxAttrLv)
+        if (TeamManager.Team.PowerBuyCount < GameConst.Max_BuyPowerCount)
         {
-            string strMessage = string.Format(TextConst.S(279), ((TeamManager.Team.PowerBuyCount + 2) / 2 * Diamond_StoreMin), 120, TeamManager.Team.PowerBuyCount, 10);
+            string strMessage = string.Format(TextConst.S(279), ((TeamManager.Team.PowerBuyCount + 2) / 2 * Diamond_StoreMin), GameConst.Value_BuyPower, TeamManager.Team.PowerBuyCount, GameConst.Max_BuyPowerCount);
             UIDialog.Get.ShowDialog(TextConst.S(278), strMessage, askBuyPower);
         }
         else

@@ -336,9 +336,9 @@ public class UIMain : UIBase {
 		
 		// Buys are capped at 10. Integer division raises the shown price every two buys: counts 0
 		// and 1 give 50, and 2 and 3 give 100.
-		if (TeamManager.Team.PowerBuyCount < 10)
+		if (TeamManager.Team.PowerBuyCount < GameConst.Max_BuyPowerCount)
 			UIDialog.Get.ShowDialog(TextConst.S(278),
-									string.Format(TextConst.S(279), (TeamManager.Team.PowerBuyCount+2)/2*50,120,TeamManager.Team.PowerBuyCount,10),
+									string.Format(TextConst.S(279), (TeamManager.Team.PowerBuyCount+2)/2*50,GameConst.Value_BuyPower,TeamManager.Team.PowerBuyCount,GameConst.Max_BuyPowerCount),
 									new HandleAsk(askBuyPower));
 		else UIHint.Get.ShowHint(TextConst.S(280), Color.red);
 	}

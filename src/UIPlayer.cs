@@ -278,7 +278,7 @@ public class UIPlayer : UIBase
 	{
 		// Grades run up to 9; at 9 or above only the max-grade hint is shown and no request is
 		// sent.
-		if(TeamManager.Team.Players[playerIndex].Color<9)
+		if(TeamManager.Team.Players[playerIndex].Color<GameConst.Max_PlayerColor)
 		{
 			bool equipEnough=true;
             if (TeamManager.Team.Players[playerIndex].Equipments != null)
@@ -318,7 +318,7 @@ public class UIPlayer : UIBase
 	public void OnUpgradeStar()
 	{
 		// Star ranks stop at 4; SelectPlayer lights stars 0..Star, so rank 4 fills all five.
-		if(TeamManager.Team.Players[playerIndex].Star<4)
+		if(TeamManager.Team.Players[playerIndex].Star<GameConst.Max_PlayerStar)
 		{
 			int needBook=GameConst.GetUpgradeStarCount(TeamManager.Team.Players[playerIndex].Star, TeamManager.Team.Players[playerIndex].Lv);
 			

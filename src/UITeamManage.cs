@@ -615,7 +615,7 @@ public class UITeamManage : UIBase
 				ButtonUseItem.SetActive(true);
 				labelUseItem.text = TextConst.S(239);// 使用
 			}
-			else if (TeamManager.DItems[id].Kind >= 1 && TeamManager.DItems[id].Kind <= 5 && TeamManager.Team.Items[index].Color < 3) //照寶書 未達最高品質
+			else if (TeamManager.DItems[id].Kind >= 1 && TeamManager.DItems[id].Kind <= 5 && TeamManager.Team.Items[index].Color < GameConst.Max_ItemColor) //照寶書 未達最高品質
 			{
 				ButtonUseItem.SetActive(true);
 				labelUseItem.text = TextConst.S(284);// 升級
@@ -655,7 +655,7 @@ public class UITeamManage : UIBase
 			// 升級道具
 			else if (item.UseTarget == 2)
 			{
-				if (item.Kind >= 1 && item.Kind <= 5 && TeamManager.Team.Items[itemIndex].Color < 3)//照寶書
+				if (item.Kind >= 1 && item.Kind <= 5 && TeamManager.Team.Items[itemIndex].Color < GameConst.Max_ItemColor)//照寶書
 				{
 					WWWForm param = new WWWForm();
 					// Only the slot index is sent. The server decides the result, which arrives as
