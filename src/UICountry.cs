@@ -96,23 +96,23 @@ public class UICountry : UIBase
             obj.transform.localScale = new Vector3(1, 1, 1);
             for (int k = 0; k < 4; k++)
             {
-                GameObject objC = GameObject.Instantiate(objCountry, Vector3.zero, Quaternion.identity) as GameObject;
+                GameObject countryButton = GameObject.Instantiate(objCountry, Vector3.zero, Quaternion.identity) as GameObject;
                 // Buttons are numbered group-major (group j holds countries j*4..j*4+3), and
                 // OnSelectCountry parses this name back into the index passed to TeamManager, so
                 // the two must stay in step.
-                int nCount = j * 4 + k;
-                objC.name = nCount.ToString();
-                SetBtnFun(objC.GetComponent<UIButton>(), OnSelectCountry);
+                int countryIndex = j * 4 + k;
+                countryButton.name = countryIndex.ToString();
+                SetBtnFun(countryButton.GetComponent<UIButton>(), OnSelectCountry);
                 // GameObject.Find runs before the object is parented, so it finds the new root
-                // named by nCount; a second root with the same numeric name would be found
+                // named by countryIndex; a second root with the same numeric name would be found
                 // instead.
-                GameObject.Find(nCount.ToString() + "/Flag").GetComponent<UISprite>().spriteName = TeamManager.CountryFlag(nCount);
-                objC.GetComponentInChildren<UILabel>().text = TeamManager.CountryName(nCount);
-                objC.transform.parent = countryCountrys.transform;
+                GameObject.Find(countryIndex.ToString() + "/Flag").GetComponent<UISprite>().spriteName = TeamManager.CountryFlag(countryIndex);
+                countryButton.GetComponentInChildren<UILabel>().text = TeamManager.CountryName(countryIndex);
+                countryButton.transform.parent = countryCountrys.transform;
                 // Four rows per column drop 180 units each from y=250, so the fourth row sits at
                 // 250 - 3*180 = -290.
-                objC.transform.localPosition = new Vector3(-568 + j * 142, 250-k*180, 0);
-                objC.transform.localScale = new Vector3(1, 1, 1);
+                countryButton.transform.localPosition = new Vector3(-568 + j * 142, 250-k*180, 0);
+                countryButton.transform.localScale = new Vector3(1, 1, 1);
             }
         }
 

@@ -115,9 +115,9 @@ public class UIMall : UIBase {
 	//購買金錢的程式
 	public void DoAskBuyMoney(){
 		
-		int v = int.Parse(UIButton.current.name);
+		int slot = int.Parse(UIButton.current.name);
 		// Slot 6 reads LabelMallAy[1,0]. A non-numeric Info text throws.
-		buyMoney		=	int.Parse(LabelMallAy[v-5,0].GetComponent<UILabel>().text);
+		buyMoney		=	int.Parse(LabelMallAy[slot-5,0].GetComponent<UILabel>().text);
 		int buyDiamond 	= 	TeamManager.ComputeMoneyDiamond(buyMoney);
 		
 		// The dialog opens only for a positive cost the team can afford. Anything else shows the

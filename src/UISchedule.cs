@@ -123,8 +123,7 @@ public class UISchedule : UIBase
 			SetBtnFun(UIName +"/Window/Page2/Group"+i.ToString(),OnScheduleGroup);
 			for(int j=1;j<=4;j++)
 			{
-				GameObject lb = GameObject.Find(UIName +"/Window/Page2/Group"+i.ToString()+"/"+j.ToString()+"/UILabel");
-				lb.GetComponent<UILabel>().text = TeamManager.CountryName((i-1)*4+j-1);
+				GameObject.Find(UIName +"/Window/Page2/Group"+i.ToString()+"/"+j.ToString()+"/UILabel").GetComponent<UILabel>().text = TeamManager.CountryName((i-1)*4+j-1);
 			}
 		}
 
@@ -189,9 +188,9 @@ public class UISchedule : UIBase
 		SetBtnFun(UIName +"/Window/GameEvent/Game3/Event1/34",OnBet);
 		for(int k=0;k<2;k++)
 		{
-			for(int i=0;i<4;i++)
+			for(int i=0;i<UISchedule.MaxGames;i++)
 			{
-				betDiamonds[k,i] = 50;
+				betDiamonds[k,i] = UISchedule.BaseBetDiamond;
 			}
 		}
 		int count = UISchedule.MaxGames;
@@ -216,7 +215,7 @@ public class UISchedule : UIBase
 			labelGameTeam[i] = GameObject.Find(name +"/UILabelGame").GetComponent<UILabel>();
 			labelGameTime[i] = GameObject.Find(name +"/UILabelTime").GetComponent<UILabel>();
 			labelBetHint[i] = GameObject.Find(name +"/BetBar/UILabelBet").GetComponent<UILabel>();
-			labelBetHint[i].text = string.Format(TextConst.S(134),50);
+			labelBetHint[i].text = string.Format(TextConst.S(134),UISchedule.BaseBetDiamond);
 			for(int j=0;j<3;j++)
 			{
 				labelTotalbetRate[i,j] = GameObject.Find(name +"/Event1/"+(i*10+j+2).ToString() +"/LabelRate").GetComponent<UILabel>();
@@ -804,24 +803,24 @@ public class UISchedule : UIBase
 			case 4:
 				UISchedulePage4.SetActive(true);
 				initBetInfo();
-				bool bawd = false;
+				bool hasAward = false;
 				for(int i = 0;i<labelBetAwards.Count;i++)
 				{
 					// The award button is shown if any bet's result label reads text 188. This
 					// depends on initBetInfo having just refreshed the labels.
 					if(labelBetAwards[i].text == TextConst.S(188))
 					{
-						bawd = true;
+						hasAward = true;
 						break;
 					}
 				}
-				if(bawd)
+				if(hasAward)
 				{
 					UIScheduleAward.SetActive(true);
 				}
 				else
 				{
-					UIScheduleAward.SetActive(bawd);
+					UIScheduleAward.SetActive(hasAward);
 				}
 				break;
 			}

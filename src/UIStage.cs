@@ -124,18 +124,18 @@ public class UIStage : UIBase
 			GameObject item = (GameObject) Instantiate(prefab, Vector3.zero, Quaternion.identity);
 			item.name = i.ToString();
 			
-			TStageItem playerItem = new TStageItem();
+			TStageItem awardItem = new TStageItem();
 			string prefix = i.ToString();
-			playerItem.Item = item;
-			playerItem.Picture = GameObject.Find(prefix + "/UISprite").GetComponent<UISprite>();
-			playerItem.SpriteColor = GameObject.Find(prefix + "/Color").GetComponent<UISprite>();
-			playerItem.Picture.spriteName = string.Empty;
-			playerItem.SpriteColor.spriteName = string.Empty;
+			awardItem.Item = item;
+			awardItem.Picture = GameObject.Find(prefix + "/UISprite").GetComponent<UISprite>();
+			awardItem.SpriteColor = GameObject.Find(prefix + "/Color").GetComponent<UISprite>();
+			awardItem.Picture.spriteName = string.Empty;
+			awardItem.SpriteColor.spriteName = string.Empty;
 
-			playerItem.Item.transform.parent = root.transform;
-			playerItem.Item.transform.localPosition = new Vector3(i * 170, 0, 0);
-			playerItem.Item.transform.localScale = Vector3.one;
-			StageItems.Add(playerItem);
+			awardItem.Item.transform.parent = root.transform;
+			awardItem.Item.transform.localPosition = new Vector3(i * 170, 0, 0);
+			awardItem.Item.transform.localScale = Vector3.one;
+			StageItems.Add(awardItem);
 		}
 		// Must run while Tab0 is still active, because GameObject.Find skips inactive objects.
 		initTab0 ();
@@ -237,9 +237,9 @@ public class UIStage : UIBase
 				// Four teams per group: index 5 goes to Group2, slot 2.
 				int j = i % 4 + 1;
 				int k = i / 4 + 1;
-				GameObject find = GameObject.Find(string.Format("UIStage/Center/Tabs/Tab1/Group{0}/{1}/UILabel", k, j));
-				if (find) {
-					find.GetComponent<UILabel>().text = TeamManager.CountryName(TeamManager.Team.PVETeams[i].No) + 
+				GameObject teamLabel = GameObject.Find(string.Format("UIStage/Center/Tabs/Tab1/Group{0}/{1}/UILabel", k, j));
+				if (teamLabel) {
+					teamLabel.GetComponent<UILabel>().text = TeamManager.CountryName(TeamManager.Team.PVETeams[i].No) + 
 						TeamManager.Team.PVETeams[i].Score.ToString();
 				}
 			}

@@ -97,13 +97,13 @@ public class UITeamManage : UIBase
 	public int itemUseTarget = -1; //道具使用球員
 
 	/// <summary>
-	/// These lists group the countries that are not the team's own. 1 holds countries with all five
-	/// players collected, 2 those with some, 3 those with none. They are rebuilt on every
-	/// initGetTeamPlayers run.
+	/// These lists group the countries that are not the team's own: fullCountries holds countries
+	/// with all five players collected, partialCountries those with some, emptyCountries those with
+	/// none. They are rebuilt on every initGetTeamPlayers run.
 	/// </summary>
-	private List<int> indexs1 = new List<int>();
-	private List<int> indexs2 = new List<int>();
-	private List<int> indexs3 = new List<int>();
+	private List<int> fullCountries = new List<int>();
+	private List<int> partialCountries = new List<int>();
+	private List<int> emptyCountries = new List<int>();
 	private List<TItemObject> itemObjects = new List<TItemObject>();
 	private GameObject[] teamManagePages = new GameObject[4];
 
@@ -244,7 +244,7 @@ public class UITeamManage : UIBase
 					GameObject.Find(string.Format("{0}/Players/{1}/No", i, j)).GetComponent<UILabel>().text = "No" + TeamManager.DPlayers[id].No;
 					// Star 0 is never touched, so every player shows at least one star. For Star =
 					// 2, stars 3 and 4 are hidden.
-					for (int k = 4; k > 0; k--)
+					for (int k = GameConst.Max_PlayerStar; k > 0; k--)
 					{
 						UICountryTeam[i].PlayerStar[j, k] = GameObject.Find(string.Format("{0}/Players/{1}/Stars/{2}", i, j, k));
 
@@ -324,7 +324,7 @@ public class UITeamManage : UIBase
 						// reads it back, so initCountryTeam must leave it empty for players not
 						// owned.
 						UICountryTeam[index].PlayerGet[countryindex].text = TextConst.S(51);//已取得球員
-						for (int j = 4; j > 0; j--)
+						for (int j = GameConst.Max_PlayerStar; j > 0; j--)
 						{
 							if (j > TeamManager.DPlayers[id].Star)
 							{
@@ -336,9 +336,9 @@ public class UITeamManage : UIBase
 			}
 		}
 
-		indexs1.Clear();
-		indexs2.Clear();
-		indexs3.Clear();
+		fullCountries.Clear();
+		partialCountries.Clear();
+		emptyCountries.Clear();
 		for (int i = 0; i < UICountryTeam.Length; i++)
 		{
 			UICountryTeam[i].Button.SetActive(false);
@@ -346,31 +346,31 @@ public class UITeamManage : UIBase
 			if (i != TeamManager.Team.Country)
 			{
 				UICountryTeam[i].CountryFight.text = string.Empty;
-				int get = 0;
+				int collectedCount = 0;
 				for (int j = 0; j < 5; j++)
 				{
 					if (UICountryTeam[i].PlayerGet[j].text != string.Empty)
 					{
-						get++;
+						collectedCount++;
 					}
 				}
-				if (get > 0)
+				if (collectedCount > 0)
 				{
 					//顯示全5 [完先取得五人抽卡的27國家]
-					if (get >= 5)
+					if (collectedCount >= 5)
 					{
-						indexs1.Add(i);
+						fullCountries.Add(i);
 						UICountryTeam[i].Button.SetActive(true);
 						UICountryTeam[i].Background.color = new Color32(0, 128, 255, 255);
 					}
 					else
 					{
-						indexs2.Add(i);
+						partialCountries.Add(i);
 					}
 				}
 				else
 				{
-					indexs3.Add(i);//顯示??? [未取得任一人的11國]
+					emptyCountries.Add(i);//顯示??? [未取得任一人的11國]
 				}
 			}
 		}
@@ -385,20 +385,20 @@ public class UITeamManage : UIBase
 			UICountryTeam[countryindex].Background.color = new Color32(0, 128, 255, 255);
 			UICountryTeam[countryindex].CountryFight.text = TextConst.S(52);
 		}
-		for (int i = 0; i < indexs1.Count; i++)
+		for (int i = 0; i < fullCountries.Count; i++)
 		{
 			index--;
-			UICountryTeam[indexs1[i]].Item.transform.localPosition = new Vector3(0f, 200 * index, 0f);
+			UICountryTeam[fullCountries[i]].Item.transform.localPosition = new Vector3(0f, 200 * index, 0f);
 		}
-		for (int i = 0; i < indexs2.Count; i++)
+		for (int i = 0; i < partialCountries.Count; i++)
 		{
 			index--;
-			UICountryTeam[indexs2[i]].Item.transform.localPosition = new Vector3(0f, 200 * index, 0f);
+			UICountryTeam[partialCountries[i]].Item.transform.localPosition = new Vector3(0f, 200 * index, 0f);
 		}
-		for (int i = 0; i < indexs3.Count; i++)
+		for (int i = 0; i < emptyCountries.Count; i++)
 		{
 			index--;
-			UICountryTeam[indexs3[i]].Item.transform.localPosition = new Vector3(0f, 200 * index, 0f);
+			UICountryTeam[emptyCountries[i]].Item.transform.localPosition = new Vector3(0f, 200 * index, 0f);
 		}
 		// Toggling the camera off and on, then setting a fixed position, resets the scroll to the
 		// top of the rebuilt list.
@@ -647,7 +647,7 @@ public class UITeamManage : UIBase
 						{
 							TeamManager.Team.Items[itemIndex].Num--;
 							// 道具數量
-							LabelItemCount.GetComponent<UILabel>().text = "X" + TeamManager.Team.Items[itemIndex].Num;
+							LabelItemCount.text = "X" + TeamManager.Team.Items[itemIndex].Num;
 						}
 						break;
 				}

@@ -68,7 +68,7 @@ public class UITeamName : UIBase
 	}
 	public void OnTeamName()
 	{
-		string teamname = EditTeamName.GetComponent<UIInput>().value;
+		string teamname = EditTeamName.value;
 		if (!string.IsNullOrEmpty(teamname))
 		{
 			// The length counts UTF-16 characters, so 2-20 applies to chars, not bytes or visible
