@@ -48,10 +48,10 @@ public class DataLoader : MonoBehaviour
 	//request資料
 	public void RequestData(string name, OnDataReady onDataReady)
 	{
-		DataRequest re = new DataRequest();
-		re.name = name;
-		re.onDataReady = onDataReady;
-		dataRequestList.Add(re);
+		DataRequest request = new DataRequest();
+		request.name = name;
+		request.onDataReady = onDataReady;
+		dataRequestList.Add(request);
 	}
 	
 	private void Update()
@@ -62,10 +62,10 @@ public class DataLoader : MonoBehaviour
 		{
 			if(dataRequestList.Count > 0)
 			{
-				DataRequest re = dataRequestList[0];
+				DataRequest request = dataRequestList[0];
 				dataRequestList.RemoveAt(0);
 				
-				StartCoroutine(RequestData_Coroutine(re));
+				StartCoroutine(RequestData_Coroutine(request));
 			}
 		}
 	}

@@ -43,8 +43,7 @@ public class EffectManager : MonoBehaviour {
 			// The effect's root needs a ParticleSystem; instances are left in the scene.
 			GameObject go = GameObject.Instantiate(effect) as GameObject;
 			go.transform.position = position;
-			ParticleSystem particleSystem = go.GetComponent<ParticleSystem>();
-			particleSystem.Play();
+			go.GetComponent<ParticleSystem>().Play();
 		}
 	}
 	

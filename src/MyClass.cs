@@ -31,7 +31,7 @@ public class BallTrigger : MonoBehaviour {
 			// catch plays the catch and then switches to directing.
 			if (distance <= 0.5){
 				if (followObject.tag == "Player"){
-					PlayerBehaviour player =(PlayerBehaviour)followObject.GetComponent<PlayerBehaviour>();
+					PlayerBehaviour player =followObject.GetComponent<PlayerBehaviour>();
 					if (player){
 							if (player.Attribute.Position==4 && player.WantState==PlayerState.GKCatch){
 							player.Action(PlayerState.GKCatch);
@@ -45,10 +45,10 @@ public class BallTrigger : MonoBehaviour {
 				// - 3) * 10 = 50.
 				distance = 8-distance;
 				float force = distance*10;
-				Vector3 tarDir = followObject.transform.position;
-				tarDir.y = 0.2f;
-				Vector3 tarpos = tarDir-transform.position;
-				GetComponent<Rigidbody>().AddForce(tarpos*force);
+				Vector3 targetPos = followObject.transform.position;
+				targetPos.y = 0.2f;
+				Vector3 toTarget = targetPos-transform.position;
+				GetComponent<Rigidbody>().AddForce(toTarget*force);
 			}
 		}
 	}
@@ -68,8 +68,8 @@ public class BallTrigger : MonoBehaviour {
 			Vector3 tarpos= Owner.transform.position + Owner.transform.forward/1.5f;
 			tarpos.y = 0.2f;
 			transform.position = tarpos;
-			float speedure = Owner.GetComponent<Rigidbody>().velocity.magnitude;
-			transform.RotateAround(Owner.transform.right, speedure *10); 
+			float ownerSpeed = Owner.GetComponent<Rigidbody>().velocity.magnitude;
+			transform.RotateAround(Owner.transform.right, ownerSpeed *10); 
 	
 		}else if (followObject)
 			followTarget();

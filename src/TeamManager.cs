@@ -73,8 +73,7 @@ public static class TeamManager
 			{
 				if (TrainTime[i].Money>0)
 				{
-					// Both operands are int, so this division already truncates before FloorToInt.
-					add=Mathf.FloorToInt((money%(TrainTime[i+1].Money*10)) / (TrainTime[i].Money*10));
+					add=(money%(TrainTime[i+1].Money*10)) / (TrainTime[i].Money*10);
 					if (add>0)
 						result += TrainTime[i].DiamondCost*add;
 				}
@@ -280,22 +279,21 @@ public static class TeamManager
 			// The shirt number is split into a tens digit and a ones digit. For example, No 7
 			// gives 0 and 7, and No 23 gives 2 and 3. Each digit indexes
 			// TextureManager.NumberTextures.
-			int a=0;
+			int tens=0;
 			if (player_data.No>=10)
 			{
-				a=player_data.No / 10;
+				tens=player_data.No / 10;
 			}
-			int b=player_data.No % 10;
+			int ones=player_data.No % 10;
 			mesh=player.transform.Find("Object_1");
-			if (mesh && mesh.gameObject.GetComponent<Renderer>().material && mesh.gameObject.GetComponent<Renderer>().material.mainTexture.name!=a.ToString())
+			if (mesh && mesh.gameObject.GetComponent<Renderer>().material && mesh.gameObject.GetComponent<Renderer>().material.mainTexture.name!=tens.ToString())
 			{
-				mesh.gameObject.GetComponent<Renderer>().material.mainTexture=TextureManager.NumberTextures[a];
+				mesh.gameObject.GetComponent<Renderer>().material.mainTexture=TextureManager.NumberTextures[tens];
 			}
-			text_name=b.ToString();
 			mesh=player.transform.Find("Object_2");
-			if (mesh && mesh.gameObject.GetComponent<Renderer>().material && mesh.gameObject.GetComponent<Renderer>().material.mainTexture.name!=b.ToString())
+			if (mesh && mesh.gameObject.GetComponent<Renderer>().material && mesh.gameObject.GetComponent<Renderer>().material.mainTexture.name!=ones.ToString())
 			{
-				mesh.gameObject.GetComponent<Renderer>().material.mainTexture=TextureManager.NumberTextures[b];
+				mesh.gameObject.GetComponent<Renderer>().material.mainTexture=TextureManager.NumberTextures[ones];
 			}
 		}
 	}
@@ -376,8 +374,8 @@ public static class TeamManager
 						int star=player.Star;
 						if (star<0)
 							star=0;
-						else if (star>4)
-							star=4;
+						else if (star>GameConst.Max_PlayerStar)
+							star=GameConst.Max_PlayerStar;
 						if (star>0)
 						{
 							float multi=GetStarGrow(star);
@@ -961,7 +959,7 @@ public static class TeamManager
 	{
 		// Every five levels move one TrainTime row. For example, lv 23 uses row 4, and the reward
 		// is half that row's ScoreMoney.
-		lv=Mathf.FloorToInt(lv/5);
+		lv=lv/5;
 		if (lv>=TrainTime.Length)
 		{
 			lv=TrainTime.Length-1;

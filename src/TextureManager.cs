@@ -32,11 +32,11 @@ public static class TextureManager
 			}
 		}
 		GameObject g = (GameObject)Resources.Load("Textures/Ui_info/UI_Item", typeof(GameObject));
-		UIAtlas anim = g.GetComponent<UIAtlas>();
-		ItemAltas.Add("UI_Item", anim);
+		UIAtlas atlas = g.GetComponent<UIAtlas>();
+		ItemAltas.Add("UI_Item", atlas);
 		g = (GameObject)Resources.Load("Textures/Ui_info/UI_Item_2");
-		anim = g.GetComponent<UIAtlas>();
-		ItemAltas.Add("UI_Item_2", anim);
+		atlas = g.GetComponent<UIAtlas>();
+		ItemAltas.Add("UI_Item_2", atlas);
 	}
 	
 	/// <summary>

@@ -29,7 +29,7 @@ private const int Diamond_StoreMax = 600;
     private int rankState = 1;
     private int stadiumNo = -1;
     private int storeIndex = -1;
-    private int storeDiamond = 50;
+    private int storeDiamond = Diamond_StoreMin;
 
     public bool VersionChecked = false;
 
@@ -38,7 +38,7 @@ private const int Diamond_StoreMax = 600;
     private bool rankUpdate = false;
     private float totalTime = 0f;
     private float hintCDTime = 0f;
-    private float trainCDTime = 0f;
+    private float lastCDCheckTime = 0f;
     private int buyMoney;
     private int spendDiamond;
     private DateTime loseFocusTime = DateTime.MinValue;
@@ -124,10 +124,10 @@ private const int Diamond_StoreMax = 600;
                     scWidth = Screen.height;
                     scHeight = Screen.width;
                 }
-                int sW = (int)Mathf.CeilToInt(1280.0f * scHeight / scWidth);
-                if (sW > 800)
+                int manualHeight = Mathf.CeilToInt(1280.0f * scHeight / scWidth);
+                if (manualHeight > 800)
                 {
-                    root.manualHeight = sW;
+                    root.manualHeight = manualHeight;
                 }
             }
         }
@@ -498,14 +498,14 @@ private const int Diamond_StoreMax = 600;
 
     private void updateCD()
     {
-        if (totalTime > trainCDTime + 1f)
+        if (totalTime > lastCDCheckTime + 1f)
         {
             if (TeamManager.Team.Lv > 0)
             {
                 checkPowerCD();
             }
 
-            trainCDTime = totalTime;
+            lastCDCheckTime = totalTime;
         }
     }
 
@@ -859,8 +859,6 @@ private const int Diamond_StoreMax = 600;
     {
         UILoading.UIShow(false);
 
-        int stadiumNo = 2;
-
         if (baseStadium == null)
         {
             GameObject prefab = (GameObject)Resources.Load("Prefab/Stadiums/Stadium", typeof(GameObject));
@@ -868,7 +866,7 @@ private const int Diamond_StoreMax = 600;
             baseStadium.name = "Stadium";
         }
 
-        loadStadium(stadiumNo);
+        loadStadium(2);
 
         if (TeamManager.Team.Lv == 0)
         {

@@ -79,18 +79,18 @@ public class UIEquipment : UIBase
                                 GameObject item = GameObject.Instantiate(obj, Vector3.zero, Quaternion.identity) as GameObject;
                                 // Cards are named by their index in Team.Items, not by item id,
                                 // and Find then looks them up by that name.
-                                string sj = j.ToString();
-                                item.name = sj;
-                                SetBtnFun(sj+"/Item", OnEquipment);
-                                GameObject.Find(sj + "/Item").GetComponent<UIDragCamera>().draggableCamera = cameraEquipment;
-                                GameObject.Find(sj + "/Header/Title").GetComponent<UILabel>().text = TeamManager.ItemName(id);
-                                TextureManager.SetItemPic(GameObject.Find(sj + "/Item/ItemPic").GetComponent<UISprite>(),id);
-                                GameObject.Find(sj + "/Item/Color").GetComponent<UISprite>().color = TeamManager.GetItemColor(TeamManager.Team.Items[j].Color);
-                                GameObject.Find(sj + "/Attr1").GetComponent<UILabel>().text = TeamManager.GetItemEffectText(TeamManager.DItems[id].Effect, TeamManager.DItems[id].Value);
-                                GameObject.Find(sj + "/Attr2").GetComponent<UILabel>().text = TeamManager.GetItemEffectText(TeamManager.DItems[id].Effect2, TeamManager.DItems[id].Value2);
+                                string cardName = j.ToString();
+                                item.name = cardName;
+                                SetBtnFun(cardName+"/Item", OnEquipment);
+                                GameObject.Find(cardName + "/Item").GetComponent<UIDragCamera>().draggableCamera = cameraEquipment;
+                                GameObject.Find(cardName + "/Header/Title").GetComponent<UILabel>().text = TeamManager.ItemName(id);
+                                TextureManager.SetItemPic(GameObject.Find(cardName + "/Item/ItemPic").GetComponent<UISprite>(),id);
+                                GameObject.Find(cardName + "/Item/Color").GetComponent<UISprite>().color = TeamManager.GetItemColor(TeamManager.Team.Items[j].Color);
+                                GameObject.Find(cardName + "/Attr1").GetComponent<UILabel>().text = TeamManager.GetItemEffectText(TeamManager.DItems[id].Effect, TeamManager.DItems[id].Value);
+                                GameObject.Find(cardName + "/Attr2").GetComponent<UILabel>().text = TeamManager.GetItemEffectText(TeamManager.DItems[id].Effect2, TeamManager.DItems[id].Value2);
                                 // The button is renamed to the item index so OnEquipment can parse
                                 // it; this follows the Find calls that look up its "Item" path.
-                                GameObject.Find(sj + "/Item").name = j.ToString();
+                                GameObject.Find(cardName + "/Item").name = j.ToString();
                                 item.transform.parent = offsetObject.transform;
                                 item.transform.localScale = Vector3.one;
                             }

@@ -25,7 +25,7 @@ public class UIGame : UIBase
 
     private int reloadGame = 0;
 
-    public int[] StarFlag = new int[3]; //三顆星條件
+    public int[] StarFlag = new int[GameConst.Max_StageStar]; //三顆星條件
     public int[] Scores = new int[2];   //兩隊比分
 
     private Dictionary<int, GameObject> playerTouchs = new Dictionary<int, GameObject>();
@@ -481,13 +481,13 @@ public class UIGame : UIBase
             LabelRecords[i].text = ay[i].ToString();
             LabelRecords[i + 5].text = ay[i + 5].ToString();
         }
-        float tt = ownTime[0] + ownTime[1];
+        float totalOwnTime = ownTime[0] + ownTime[1];
         // Rows 3 and 8 are replaced by each team's share of possession; with no recorded time the
         // raw ay values stay. Times of 30 and 10 give 75.0% and 25.0%.
-        if (tt > 0)
+        if (totalOwnTime > 0)
         {
-            LabelRecords[3].text = string.Format("{0:0.0}%", ownTime[0] * 100.0f / tt);
-            LabelRecords[8].text = string.Format("{0:0.0}%", ownTime[1] * 100.0f / tt);
+            LabelRecords[3].text = string.Format("{0:0.0}%", ownTime[0] * 100.0f / totalOwnTime);
+            LabelRecords[8].text = string.Format("{0:0.0}%", ownTime[1] * 100.0f / totalOwnTime);
         }
         // Rows 4 and 9 are always left blank.
         LabelRecords[4].text = string.Empty;
@@ -552,8 +552,8 @@ public class UIGame : UIBase
                 if (stageResult.ItemIDs != null && stageResult.ItemIDs.Length > 0)
                 {
                     // There are only three award slots, so any further item IDs are not displayed.
-                    int cx = Mathf.Min(3, stageResult.ItemIDs.Length);
-                    for (int i = 0; i < cx; i++)
+                    int shownCount = Mathf.Min(3, stageResult.ItemIDs.Length);
+                    for (int i = 0; i < shownCount; i++)
                     {
                         TextureManager.SetItemPic(spriteAwardItems[i], stageResult.ItemIDs[i]);
 
@@ -852,8 +852,8 @@ public class UILoading : UIBase
         // The bar has one step more than the file count; that step is team initialisation, which
         // counts as done once Identifier is set. With 4 files, 2 downloaded and no team yet, the
         // bar shows 2/5 = 0.4. All 4 files plus the team gives 5/5 = 1.
-        float cMax = Convert.ToSingle(TeamManager.DownloadFiles.Length + 1);
-        float cValue = Convert.ToSingle(TeamManager.DownloadedFileNumber);
+        float cMax = TeamManager.DownloadFiles.Length + 1;
+        float cValue = TeamManager.DownloadedFileNumber;
         if (!string.IsNullOrEmpty(TeamManager.Team.Identifier)) //InitTeam完成
             cValue += 1;
         UIProgress.value = cValue / cMax;

@@ -156,11 +156,11 @@ public class UIMain : UIBase {
 		// five slots get a name label, but every starter gets a model.
 		if (TeamManager.Team.TeamStart != null)
 		for (int i = 0; i < TeamManager.Team.TeamStart.Length; i++) {
-			int v = TeamManager.Team.TeamStart[i];
-			AddPlayerItem(v);
+			int playerIndex = TeamManager.Team.TeamStart[i];
+			AddPlayerItem(playerIndex);
 			
 			if (i < LabelNames.Length)
-			LabelNames[i].text = TextConst.S(305+i) + "\n" + TeamManager.PlayerName(TeamManager.Team.Players[v].ID);
+			LabelNames[i].text = TextConst.S(305+i) + "\n" + TeamManager.PlayerName(TeamManager.Team.Players[playerIndex].ID);
 		}
 	}
 	#endregion 
@@ -244,17 +244,17 @@ public class UIMain : UIBase {
 				string trainName = "dance"+(3).ToString();
 				PlayerItems[i].Module.GetComponent<Animation>().Play(trainName);
 			} else {
-				TPlayerItem tmp = new TPlayerItem();
+				TPlayerItem playerItem = new TPlayerItem();
 				// X and height are fixed, and depth spaces players 2 units apart by Position, so
 				// Position 3 gives z = 14.7. The model faces 270 degrees about Y.
-				tmp.Module = (GameObject)Instantiate(PlayerTrain,new Vector3(-8.0f,0.05f,8.7f+TeamManager.DPlayers[pid].Position*2.0f),Quaternion.Euler(new Vector3(0.0f,270.0f,0.0f)));
-				tmp.Module.name = i.ToString();
-				tmp.Module.transform.parent = PlayerModels.transform;
+				playerItem.Module = (GameObject)Instantiate(PlayerTrain,new Vector3(-8.0f,0.05f,8.7f+TeamManager.DPlayers[pid].Position*2.0f),Quaternion.Euler(new Vector3(0.0f,270.0f,0.0f)));
+				playerItem.Module.name = i.ToString();
+				playerItem.Module.transform.parent = PlayerModels.transform;
 				
 				string trainName = "dance"+(3).ToString();
-				tmp.Module.GetComponent<Animation>().Play(trainName);
+				playerItem.Module.GetComponent<Animation>().Play(trainName);
 				
-				PlayerItems.Add(i,tmp);
+				PlayerItems.Add(i,playerItem);
 			}
 	
 			PlayerItems[i].Module.SetActive(true);
@@ -291,11 +291,11 @@ public class UIMain : UIBase {
 		ClosePlayerInfo();
 		CloseMainUI();
 		int slot = int.Parse(UIButton.current.name);
-		int ind = TeamManager.Team.TeamStart[slot];
-		if (PlayerItems.ContainsKey(ind)) {
+		int playerIndex = TeamManager.Team.TeamStart[slot];
+		if (PlayerItems.ContainsKey(playerIndex)) {
 			UIPlayerSelects[slot].SetActive(true);
 			UIPlayer.UIShow(true);
-			UIPlayer.Get.SelectPlayer(ind);
+			UIPlayer.Get.SelectPlayer(playerIndex);
 		}
 	}
 	public void OnTeamName() {
@@ -355,13 +355,13 @@ public class UIMain : UIBase {
 	public void OnMainFun() {
 		// All selection markers are cleared before the pressed one is set.
 		CloseMainUI();
-		int v = -1;
-		// int.TryParse sets v to 0 when parsing fails, so a non-numeric name selects entry 0, not
-		// -1.
-		int.TryParse(UIButton.current.name, out v);
-		if (v >= 0 && v < UIMainFunSelects.Length) {
-			UIMainFunSelects[v].SetActive(true);
-			switch (v) {
+		int funIndex = -1;
+		// int.TryParse sets funIndex to 0 when parsing fails, so a non-numeric name selects entry 0,
+		// not -1.
+		int.TryParse(UIButton.current.name, out funIndex);
+		if (funIndex >= 0 && funIndex < UIMainFunSelects.Length) {
+			UIMainFunSelects[funIndex].SetActive(true);
+			switch (funIndex) {
 			case 0: OnPVE(); break;
 			case 1: OnPVP(); break;
 			case 2: OnStore(); break;

@@ -19,7 +19,7 @@ public class UIPlayer : UIBase
 	private GameObject[] UIStars=new GameObject[5];
 	private GameObject[] UIPlayerItems=new GameObject[5];
 	private UISprite[] spritePlayerItems=new UISprite[5];
-	private UILabel[] spriteItemName=new UILabel[5];
+	private UILabel[] labelItemNames=new UILabel[5];
 	
 	public GameObject PlayerInfoFace;
     public GameObject PlayerInfoHair;
@@ -113,7 +113,7 @@ public class UIPlayer : UIBase
 			SetBtnFun("UIPlayer/Window/Item/"+i.ToString(), OnEquipment);
 			UIPlayerItems[i]=GameObject.Find(string.Format("UIPlayer/Window/Item/{0}/Add", i));
 			spritePlayerItems[i]=GameObject.Find(string.Format("UIPlayer/Window/Item/{0}/ItemPic", i)).GetComponent<UISprite>();
-			spriteItemName[i]=GameObject.Find(string.Format("UIPlayer/Window/Item/{0}/Label", i)).GetComponent<UILabel>();
+			labelItemNames[i]=GameObject.Find(string.Format("UIPlayer/Window/Item/{0}/Label", i)).GetComponent<UILabel>();
 		}
 	}
 	
@@ -170,7 +170,7 @@ public class UIPlayer : UIBase
 			{
 				for(int i=0;i<5;i++)
 				{
-					spriteItemName[i].text=string.Empty;
+					labelItemNames[i].text=string.Empty;
 					spritePlayerItems[i].spriteName=string.Empty;
 					UIPlayerItems[i].SetActive(false);
 					// With fewer than five equipment entries, the remaining slots stay blank with
@@ -185,7 +185,7 @@ public class UIPlayer : UIBase
 						}
 						else
 						{
-							spriteItemName[i].text=TextConst.S(240+i);
+							labelItemNames[i].text=TextConst.S(240+i);
 							// The add marker is shown only when hasEquipment returns a
 							// non-negative result for this slot, level and item colour.
 							if(TeamManager.hasEquipment(i+1, tPlayer.Lv, itemColor)>=0)
@@ -203,7 +203,7 @@ public class UIPlayer : UIBase
 					// With no equipment array every slot is cleared with item -1 and offered for
 					// equipping.
 					TextureManager.SetItemPic(spritePlayerItems[i],-1);
-					spriteItemName[i].text=TextConst.S(240+i);
+					labelItemNames[i].text=TextConst.S(240+i);
 					
 					if(TeamManager.hasEquipment(i+1, tPlayer.Lv, itemColor)>=0)
 					{
@@ -232,25 +232,25 @@ public class UIPlayer : UIBase
 	{
 		if(ok)
 		{
-			TOpenGemResult ggr = (TOpenGemResult)JsonConvert.DeserializeObject(www.text, typeof(TOpenGemResult));
+			TOpenGemResult result = (TOpenGemResult)JsonConvert.DeserializeObject(www.text, typeof(TOpenGemResult));
 
             // Replies naming an index outside the current squad are ignored without a redraw.
-            if (ggr.PlayerIndex >= 0 && ggr.PlayerIndex < TeamManager.Team.Players.Length)
+            if (result.PlayerIndex >= 0 && result.PlayerIndex < TeamManager.Team.Players.Length)
 			{
                 // The grade is raised locally by one rather than read from the reply; the reply
                 // only supplies which player changed.
-                TeamManager.Team.Players[ggr.PlayerIndex].Color++;
+                TeamManager.Team.Players[result.PlayerIndex].Color++;
 				
 				// A colour upgrade consumes every equipped item: all slots are reset to 0, which
 				// OnUpgradeColor treats as empty.
-				for(int i=0; i<TeamManager.Team.Players[ggr.PlayerIndex].Equipments.Length; i++)
+				for(int i=0; i<TeamManager.Team.Players[result.PlayerIndex].Equipments.Length; i++)
 				{
-                    TeamManager.Team.Players[ggr.PlayerIndex].Equipments[i] = 0;
+                    TeamManager.Team.Players[result.PlayerIndex].Equipments[i] = 0;
 				}
 				
 				// Redraw from the updated team data so grade, items and slot buttons match the new
 				// state.
-				SelectPlayer(ggr.PlayerIndex);
+				SelectPlayer(result.PlayerIndex);
 			}
 		}
 	}
@@ -259,17 +259,17 @@ public class UIPlayer : UIBase
 	{
 		if(ok)
 		{
-			TOpenGemResult ggr = (TOpenGemResult)JsonConvert.DeserializeObject(www.text, typeof(TOpenGemResult));
+			TOpenGemResult result = (TOpenGemResult)JsonConvert.DeserializeObject(www.text, typeof(TOpenGemResult));
 
-            if (ggr.PlayerIndex >= 0 && ggr.PlayerIndex < TeamManager.Team.Players.Length)
+            if (result.PlayerIndex >= 0 && result.PlayerIndex < TeamManager.Team.Players.Length)
 			{
 				// The book cost is read before Star is incremented, so it is the cost of the rank
 				// just reached from, matching the check in OnUpgradeStar.
-				int needBook=GameConst.GetUpgradeStarCount(TeamManager.Team.Players[ggr.PlayerIndex].Star, TeamManager.Team.Players[ggr.PlayerIndex].Lv);
-                TeamManager.Team.Players[ggr.PlayerIndex].Star++;
-                TeamManager.Team.Players[ggr.PlayerIndex].Books -= needBook;
+				int needBook=GameConst.GetUpgradeStarCount(TeamManager.Team.Players[result.PlayerIndex].Star, TeamManager.Team.Players[result.PlayerIndex].Lv);
+                TeamManager.Team.Players[result.PlayerIndex].Star++;
+                TeamManager.Team.Players[result.PlayerIndex].Books -= needBook;
 				
-				SelectPlayer(ggr.PlayerIndex);
+				SelectPlayer(result.PlayerIndex);
 			}
 		}
 	}
