@@ -114,8 +114,7 @@ public static class Scene
             return;
         UILabel label;
         t.gameObject.TryGetComponent(out label);
-        UIButton button;
-        bool pressable = t.gameObject.TryGetComponent(out button);
+        bool pressable = t.gameObject.TryGetComponent(out UIButton _);
         if (pressable || (label != null && label.text != string.Empty))
             lines.Add(path + (pressable ? " [button]" : string.Empty) + (label != null ? ": " + label.text.Replace("\n", " ") : string.Empty));
         for (int i = 0; i < t.childCount; i++)
