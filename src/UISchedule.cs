@@ -83,7 +83,6 @@ public class UISchedule : UIBase
 	int [] scheduleNo = new int[UISchedule.MaxGames];
 	int pageSchedule = 0;
 	int [,] betDiamonds = new int[2,UISchedule.MaxGames];
-	int betNo;
 	int betIndex;
 	int betKind;
 	int betDiamond;
@@ -338,9 +337,6 @@ public class UISchedule : UIBase
 		// only the game rows stay unfilled.
 		if(buttonNo < TeamManager.ScheduleData.Length)
 		{
-			// betNo holds the tapped day's first schedule index; each row's own entry is kept in
-			// scheduleNo.
-			betNo = buttonNo;
 			labelGameDate.text = string.Format("{0}/{1}",TeamManager.ScheduleData[buttonNo].Month,TeamManager.ScheduleData[buttonNo].Date);
 			for(int i =0;i<UISchedule.MaxGames;i++)
 			{
